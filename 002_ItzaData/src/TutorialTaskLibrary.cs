@@ -1,0 +1,22 @@
+using System.Xml.Serialization;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace ItzaData
+{
+    /// <summary>
+    /// Backed by a byte. Tutorial steps name one of these members.
+    /// </summary>
+    public enum TutorialTaskEnum : byte { Move, SelectFirst, SelectSecond, Swap, Shift, Completed };
+
+    /// <summary>
+    /// One tutorial step: what the player must do, the cell it applies to, and the text shown.
+    /// </summary>
+    public class TutorialTask
+    {
+        public TutorialTaskEnum Task;
+        public Cell Location;
+        public string Text;
+    }
+}
