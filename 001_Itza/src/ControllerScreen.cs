@@ -139,7 +139,7 @@ namespace Itza
             // Center the message text in the viewport.
             Rectangle viewPort = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            Color color = new Color(255, 255, 255, TransitionAlpha);
+            Color color = new Color(255, 255, 255, (int)TransitionAlpha);
 
             // Centres the help box inside the title-safe area; the destination rectangle then
             // grows it by 51 pixels above and 52 below.

@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using Cryo.Interface;
+using Sybetra.Interface;
 #endregion
 
 namespace Itza
@@ -267,8 +267,8 @@ namespace Itza
             ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 4 / 7);
 
             // Fade the popup alpha during transitions.
-            Color color = new Color(255, 255, 255, TransitionAlpha);
-            Color textColor = new Color(0, 0, 0, TransitionAlpha);
+            Color color = new Color(255, 255, 255, (int)TransitionAlpha);
+            Color textColor = new Color(0, 0, 0, (int)TransitionAlpha);
 
             // Get the image
             Rectangle back_size = new Rectangle(

@@ -136,13 +136,14 @@ namespace Itza
         }
 
         /// <summary>
-        /// This screen exits before the main menu is added, so the menu ends up on top of the
-        /// stack.
+        /// The loading screen exits the ended game too, and brings back the main menu over its
+        /// background and title.
         /// </summary>
         private void QuitToMainMenu()
         {
             ExitScreen();
-            ScreenManager.AddScreen(new MainMenuScreen(false, true), ScreenManager.Profiles.ControllingPlayer);
+            LoadingScreen.Load(ScreenManager, false, ScreenManager.Profiles.ControllingPlayer, new BackgroundScreen(),
+                new TitleScreen(0.5f), new MainMenuScreen(true, true));
         }
 
         public override void Draw(GameTime gameTime)

@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
-using Cryo.Interface;
+using Sybetra.Interface;
 using ProjectMercury;
 using ItzaData;
 #endregion
@@ -393,7 +393,7 @@ namespace Itza
         LoadingScreen.Load(ScreenManager,
           false,
           base.ControllingPlayer,
-          new GameplayScreen(startlevel, ControllingPlayer, player2));
+          new GameplayScreen(startlevel, player1, player2));
       }
     }
 
@@ -477,9 +477,9 @@ namespace Itza
       ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 4 / 7);
 
       SpriteFont font = SpriteManager.Fonts[2];
-      Color white = new Color(255, 255, 255, TransitionAlpha);
-      Color black = new Color(0, 0, 0, white.A);
-      Color yellow = new Color(255, 255, 0, white.A);
+      Color white = new Color(255, 255, 255, (int)TransitionAlpha);
+      Color black = new Color(0, 0, 0, (int)white.A);
+      Color yellow = new Color(255, 255, 0, (int)white.A);
       SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
       spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);

@@ -206,9 +206,9 @@ namespace Itza
             // The title is centred horizontally in the safe area, 25 pixels from its top. During
             // transitions it moves up by as much as 100 pixels.
             Vector2 titlePosition = new Vector2(viewport.X + (viewport.Width - size.X) / 2, viewport.Y + (float)25);
-            Color titleColor = new Color(255, 255, 0, TransitionAlpha);
+            Color titleColor = new Color(255, 255, 0, (int)TransitionAlpha);
             // The shadow takes the title's alpha, so both fade together.
-            Color titleShadowColor = new Color(0, 0, 0, titleColor.A);
+            Color titleShadowColor = new Color(0, 0, 0, (int)titleColor.A);
 
             titlePosition.Y -= transitionOffset * 100;
 

@@ -155,9 +155,9 @@ namespace Itza
                 levelTitle = "Level " + player.Level.Stage;
             }
 
-            // Adds the level score and completion bonus to the running total. Each call adds
+            // Adds the level score, completion bonus included, to the running total. Each call adds
             // again, so Show must run once per completed level or the total is counted twice.
-            player.Points.Total += player.Points.Current + player.Points.CompletionBonus;
+            player.Points.Total += player.Points.Current;
             levelScore = player.Points.Current.ToString();
             levelBonus = player.Points.CompletionBonus.ToString();
             totalScore = player.Points.Total.ToString();

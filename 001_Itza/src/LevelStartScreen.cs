@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using ItzaData;
-using Cryo.Interface;
+using Sybetra.Interface;
 #endregion
 
 namespace Itza

@@ -183,7 +183,7 @@ namespace Itza
 
                 // Alpha follows TransitionAlpha, so the message fades with the screen's
                 // transition.
-                Color color = new Color(255, 255, 255, TransitionAlpha);
+                Color color = new Color(255, 255, 255, (int)TransitionAlpha);
 
                 // Draw the text.
                 spriteBatch.Begin();

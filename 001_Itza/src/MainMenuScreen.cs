@@ -459,8 +459,8 @@ namespace Itza
 
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            Color c = new Color(255, 255, 255, TransitionAlpha);
-            Color cD = new Color(0, 0, 0, TransitionAlpha);
+            Color c = new Color(255, 255, 255, (int)TransitionAlpha);
+            Color cD = new Color(0, 0, 0, (int)TransitionAlpha);
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 

@@ -11,7 +11,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using Cryo.Interface;
+using Sybetra.Interface;
 #endregion
 
 namespace Itza
@@ -194,8 +194,8 @@ namespace Itza
             const int vPad = 10;
 
             // Fade the popup alpha during transitions.
-            Color color = new Color(255, 255, 255, TransitionAlpha);
-            Color textColor = new Color(0, 0, 0, TransitionAlpha);
+            Color color = new Color(255, 255, 255, (int)TransitionAlpha);
+            Color textColor = new Color(0, 0, 0, (int)TransitionAlpha);
 
             // The box height holds the text plus two button heights and padding; its top starts
             // two vPad above the text, leaving room under the header.

@@ -320,8 +320,8 @@ namespace Itza
             Rectangle viewport = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
 
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            Color drawColor = new Color(255, 255, 255, TransitionAlpha);
-            Color shadowColor = new Color(0, 0, 0, TransitionAlpha);
+            Color drawColor = new Color(255, 255, 255, (int)TransitionAlpha);
+            Color shadowColor = new Color(0, 0, 0, (int)TransitionAlpha);
 
             Vector2 position = new Vector2(viewport.X + (viewport.Width - back.Width) / 2, viewport.Y + (viewport.Height - back.Height) / 2);
             // The backdrop reaches 51 px above the centred box and 52 px below it, which leaves

@@ -13,7 +13,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using Cryo.Interface;
+using Sybetra.Interface;
 #endregion
 
 namespace Itza
@@ -50,7 +50,6 @@ namespace Itza
             // Create our menu entries.
             MenuEntry resumeGameMenuEntry = new MenuEntry("Resume", font);
             MenuEntry optionsMenuEntry = new MenuEntry("Options", font);
-            // Help is wired up but never added to MenuEntries, so it cannot be selected.
             MenuEntry helpMenuEntry = new MenuEntry("Help", font);
             MenuEntry concedeMenuEntry = new MenuEntry("Concede", font);
             MenuEntry quitGameMenuEntry = new MenuEntry("Quit", font);
@@ -65,6 +64,7 @@ namespace Itza
             // Add entries to the menu.
             MenuEntries.Add(resumeGameMenuEntry);
             MenuEntries.Add(optionsMenuEntry);
+            MenuEntries.Add(helpMenuEntry);
             MenuEntries.Add(concedeMenuEntry);
             MenuEntries.Add(quitGameMenuEntry);
         }

@@ -323,28 +323,28 @@ namespace Itza
 				if ( cursor.ToSkip ) continue;
 
 				// Move Cursor
-				if ( input.IsNewButtonPress( Buttons.DPadLeft, cursor.PlayerIndex, out playerIndex ) ) cursor.Move( Itza.Cursor.DirectionEnum.Left, tiles, false );
-				else if ( input.IsNewButtonPress( Buttons.DPadRight, cursor.PlayerIndex, out playerIndex ) ) cursor.Move( Itza.Cursor.DirectionEnum.Right, tiles, false );
+				if ( input.IsNewButtonPress( Buttons.DPadLeft, cursor.PlayerIndex, out playerIndex ) ) cursor.Move( Cursor.DirectionEnum.Left, tiles, false );
+				else if ( input.IsNewButtonPress( Buttons.DPadRight, cursor.PlayerIndex, out playerIndex ) ) cursor.Move( Cursor.DirectionEnum.Right, tiles, false );
 				else {
 					// Check if we need to pan the cursor - helps due to the hover/focus issue on Windows Phone
 					GamePadState state = input.CurrentGamePadStates[ (int)cursor.PlayerIndex ];
 					// A dead zone of ±0.1 on the left stick stops small stick drift from moving
 					// the cursor.
-					if ( state.ThumbSticks.Left.X < -0.1f ) cursor.Move( Itza.Cursor.DirectionEnum.Left, tiles, true );
-					else if ( state.ThumbSticks.Left.X > 0.1f ) cursor.Move( Itza.Cursor.DirectionEnum.Right, tiles, true );
+					if ( state.ThumbSticks.Left.X < -0.1f ) cursor.Move( Cursor.DirectionEnum.Left, tiles, true );
+					else if ( state.ThumbSticks.Left.X > 0.1f ) cursor.Move( Cursor.DirectionEnum.Right, tiles, true );
 				}
 
 				// Swap tiles
 				if ( input.IsNewKeyPress( Keys.S, cursor.PlayerIndex, out playerIndex )
-					|| input.IsNewButtonPress( Buttons.X, cursor.PlayerIndex, out playerIndex ) )
+					|| input.IsNewButtonPress( Buttons.Y, cursor.PlayerIndex, out playerIndex ) )
 					SwapTiles( cursor, true );
 				if ( input.IsNewKeyPress( Keys.D, cursor.PlayerIndex, out playerIndex )
-					|| input.IsNewButtonPress( Buttons.B, cursor.PlayerIndex, out playerIndex ) )
+					|| input.IsNewButtonPress( Buttons.X, cursor.PlayerIndex, out playerIndex ) )
 					SwapTiles( cursor, false );
 
 				// Deselect tiles
 				if ( input.IsNewKeyPress( Keys.Back, cursor.PlayerIndex, out playerIndex )
-					|| input.IsNewButtonPress( Buttons.Y, cursor.PlayerIndex, out playerIndex ) ) {
+					|| input.IsNewButtonPress( Buttons.B, cursor.PlayerIndex, out playerIndex ) ) {
 					Instance.PlaySound( AudioEffects.Cancel );
 					ClearSelections( cursor );
 				}
@@ -580,7 +580,7 @@ namespace Itza
 		// Progressively create the start of the level
 		private void CreateTilesStart() {
 			this.isCreatingTiles = true;
-			if ( Options.Settings.ShowTutorial && Instance.GameMode == BoardMode.SinglePlayer && level.Number == 1 )
+			if ( Options.Settings.ShowTutorial && Instance.GameMode == GameMode.SinglePlayer && level.Number == 1 )
 				tutorial = new Tutorial( this );
 			else tutorial = null;
 			int width = Level.Cols * 64, height = Level.Rows * 60;
@@ -640,7 +640,7 @@ namespace Itza
 			points.Reset( this.level );
 			this.status = PlayerStatusEnum.Playing;
 			RainMode = new RainModeValues( number );
-			if ( Instance.GameMode == BoardMode.SinglePlayer )
+			if ( Instance.GameMode == GameMode.SinglePlayer )
 				RainMode.DoFallMode = Options.Settings.SinglePlayerRainMode;
 			else RainMode.DoFallMode = true;	// Always do Multiplayer rain mode
 			RainMode.Reset( this.level );
@@ -1145,7 +1145,7 @@ namespace Itza
 						rainMode.NextEffect.Timer += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
 						if ( rainMode.NextEffect.Timer >= rainMode.NextEffect.Interval ) {
 							// The rain is triggered just above the top edge of the viewport.
-							if ( RainMode.Effect != null ) RainMode.Effect.Trigger( new Vector2( viewport.X + viewport.X / 2, viewport.Y - 10 ) );
+							if ( RainMode.Effect != null ) RainMode.Effect.Trigger( new Vector2( viewport.X + viewport.Width / 2, viewport.Y - 10 ) );
 							rainMode.NextEffect.Timer = 0F;
 						}
 					}

@@ -448,7 +448,7 @@ namespace Itza
         public void Add()
         {
             AddRemainingActions();
-            CompletionBonus = (LevelBonus * 10) + ((int)Timer * 10) + ((MaxSwaps - SwapsUsed) * 10) + ((MaxShifts - ShiftsUsed) * 10);
+            CompletionBonus = (LevelBonus * 10) + ((int)Timer * 10) + (MaxSwaps * 10) + (MaxShifts * 10);
             Increment(CompletionBonus);
         }
 
@@ -696,9 +696,9 @@ namespace Itza
 
         public void Draw(SpriteBatch spriteBatch, byte transitionAlpha)
         {
-            Color color = new Color(255, 255, 255, transitionAlpha);
-            Color fontShadow = new Color(0, 0, 0, color.A);
-            Color yellow = new Color(255, 255, 0, color.A);
+            Color color = new Color(255, 255, 255, (int)transitionAlpha);
+            Color fontShadow = new Color(0, 0, 0, (int)color.A);
+            Color yellow = new Color(255, 255, 0, (int)color.A);
 
             Rectangle destination = new Rectangle(
                 Viewport.X + 1,
@@ -775,11 +775,11 @@ namespace Itza
             // less.
             if (Timer <= 2)
             {
-                timerColor = new Color(255, 0, 0, color.A);
+                timerColor = new Color(255, 0, 0, (int)color.A);
             }
             else if (Timer <= 4)
             {
-                timerColor = new Color(255, 165, 000, color.A);
+                timerColor = new Color(255, 165, 000, (int)color.A);
             }
             else if (Timer <= 6)
             {

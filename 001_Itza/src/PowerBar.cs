@@ -345,29 +345,6 @@ namespace Itza
                     PowerUp pt = new PowerUp(playerID, (PowerUpType)reRoll[which]);
                     powerUps.Add(pt);
 
-                    //5% Chance for a skull;
-                    which = HelperFunctions.Random.Next(0, 20);
-                    if (which == 10)
-                    {
-                        pt = new PowerUp(playerID, PowerUpType.Skull);
-                        powerUps.Add(pt);
-                    }
-
-                    //5% Chance for a Blocker:
-                    which = HelperFunctions.Random.Next(0, 20);
-                    if (which == 5)
-                    {
-                        pt = new PowerUp(playerID, PowerUpType.BlockerSkull);
-                        powerUps.Add(pt);
-                    }
-                    //5% Chance for a Blocker:
-                    which = HelperFunctions.Random.Next(0, 20);
-                    if (which == 15)
-                    {
-                        pt = new PowerUp(playerID, PowerUpType.BlockerFlipped);
-                        powerUps.Add(pt);
-                    }
-
                     reRoll.Clear();
                 }
             }

@@ -1,7 +1,7 @@
 #region Using Statements
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Cryo.Interface;
+using Sybetra.Interface;
 #endregion
 
 namespace Itza

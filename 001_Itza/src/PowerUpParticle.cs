@@ -77,19 +77,19 @@ namespace Itza
 
             switch (powerUpType)
             {
-                case ItzaData.PowerUpType.FlameOfChel:
-                    pe = SpriteManager.PowerUps[(byte)ItzaData.PowerUpType.FlameOfChel];
+                case ItzaData.PowerUpType.JaguarLeap:
+                    pe = SpriteManager.PowerUps[(byte)ItzaData.PowerUpType.JaguarLeap];
                     break;
-                case ItzaData.PowerUpType.TridentTiger:
-                    pe = SpriteManager.PowerUps[(byte)ItzaData.PowerUpType.TridentTiger];
+                case ItzaData.PowerUpType.PlumedSerpent:
+                    pe = SpriteManager.PowerUps[(byte)ItzaData.PowerUpType.PlumedSerpent];
                     break;
-                case ItzaData.PowerUpType.LordsOfAnswer:
+                case ItzaData.PowerUpType.CabrakanWish:
                     pe = SpriteManager.PowerUps[7];
                     break;
-                case ItzaData.PowerUpType.LordsOfSign:
+                case ItzaData.PowerUpType.ChaakhRain:
                     pe = SpriteManager.PowerUps[8];
                     break;
-                case ItzaData.PowerUpType.NapOfChin:
+                case ItzaData.PowerUpType.CoyopaRevenge:
                     pe = SpriteManager.PowerUps[14];
                     break;
                 default:

@@ -171,11 +171,6 @@ namespace Itza
                 case ItzaData.PowerUpType.SerpentBite:
                     StartSerpentBite();
                     break;
-                case ItzaData.PowerUpType.NapOfChin:
-                    //handled in Board.SetStartState();
-                    break;
-                case ItzaData.PowerUpType.BagOfCoins:
-                    break;
                 default:
                     break;
             }
@@ -216,12 +211,7 @@ namespace Itza
                         player.Cursors.IsEnabled = true;
                         break;
                     case ItzaData.PowerUpType.SerpentBite:
-                        player.Cursors.IsSwitched = true;
-                        break;
-                    case ItzaData.PowerUpType.NapOfChin:
-                        //handled in Board.SetStartState();
-                        break;
-                    case ItzaData.PowerUpType.BagOfCoins:
+                        player.Cursors.IsSwitched = false;
                         break;
                     default:
                         break;

@@ -270,9 +270,9 @@ namespace Itza
             {
                 Instance.PlaySound(AudioEffects.MenuSelect);
 
-                // Changing difficulty resets to page 0 and the full list, but filterIndex is left
-                // as it was.
+                // Changing difficulty resets to page 0 and the full list, with its filter.
                 pageIndex = 0;
+                filterIndex = 0;
                 if (listIndex < 2)
                     listIndex += 1;
                 else
@@ -344,9 +344,9 @@ namespace Itza
             SpriteFont font = SpriteManager.Fonts[2];
 
             // Alpha for fading in/out
-            Color white = new Color(255, 255, 255, TransitionAlpha);
-            Color black = new Color(0, 0, 0, white.A);
-            Color yellow = new Color(255, 255, 0, white.A);
+            Color white = new Color(255, 255, 255, (int)TransitionAlpha);
+            Color black = new Color(0, 0, 0, (int)white.A);
+            Color yellow = new Color(255, 255, 0, (int)white.A);
 
             // Safe area
             Rectangle area = borders.SafeArea;

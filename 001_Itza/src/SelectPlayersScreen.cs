@@ -56,7 +56,7 @@ namespace Itza
         public override void LoadContent()
         {
             ContentManager content = ScreenManager.Game.Content;
-            SpriteFont font = SpriteManager.Fonts[(int)FontType.Lato24];
+            SpriteFont font = SpriteManager.Fonts[(int)FontsEnum.ButtonFont];
 
             if (back == null)
                 back = content.Load<Texture2D>("UI\\selectplayers");
@@ -406,12 +406,12 @@ namespace Itza
             // Darkens the screens behind to 4/7 of the transition alpha, since this is a popup.
             ScreenManager.FadeBackBufferToBlack((TransitionAlpha * 4) / 7);
 
-            Color color = new Color(255, 255, 255, TransitionAlpha);
-            Color shadowColor = new Color(0, 0, 0, TransitionAlpha);
+            Color color = new Color(255, 255, 255, (int)TransitionAlpha);
+            Color shadowColor = new Color(0, 0, 0, (int)TransitionAlpha);
 
             // Squaring makes the swing steeper: transPos 0.75 gives alpha 143 and 1.0 gives 255.
-            Color flashColor = new Color(255, 255, 255, (byte)(255 * Math.Pow((double)transPos, 2)));
-            Color flashShadowColor = new Color(0, 0, 0, flashColor.A);
+            Color flashColor = new Color(255, 255, 255, (int)(255 * Math.Pow((double)transPos, 2)));
+            Color flashShadowColor = new Color(0, 0, 0, (int)flashColor.A);
 
             SpriteBatch sB = ScreenManager.SpriteBatch;
 

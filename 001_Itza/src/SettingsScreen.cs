@@ -42,7 +42,7 @@ namespace Itza
 
         private void SetupMenu()
         {
-            SpriteFont font = SpriteManager.Fonts[(int)SpriteManager.FontTag.MenuSlot];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.MenuFont];
             MenuEntry optionsMenuEntry = new MenuEntry("Options", font);
             MenuEntry helpMenuEntry = new MenuEntry("How to Play", font);
             MenuEntry controllerMenuEntry = new MenuEntry("Controller", font);
@@ -63,7 +63,7 @@ namespace Itza
 
         public override void LoadContent() {
             ContentManager content = ScreenManager.Game.Content;
-            SpriteFont font = SpriteManager.Fonts[(int)SpriteManager.FontTag.Itza12];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont];
 
             // The prompts are built here rather than in the constructor because they need
             // ScreenManager's content. Draw relies on LoadContent having run first.
@@ -79,7 +79,7 @@ namespace Itza
         #region Handle Input
 
         void HelpMenuEntrySelected(object sender, PlayerIndexEventArgs e) {
-            ScreenManager.AddScreen(new HelpScreen(true, true), e.PlayerIndex);
+            ScreenManager.AddScreen(new HelpScreen(true, true, false, 0, null, null), e.PlayerIndex);
         }
 
         /// <summary>

@@ -161,10 +161,10 @@ namespace Itza
 
             // Alpha for fading in/out
             Color gold = new Color(255, 255, 255,
-                (byte)(255 * Math.Pow(transPos, 2)));
+                (int)(255 * Math.Pow(transPos, 2)));
             // Shadow shares the pulsing alpha so both fade together; squaring transPos gives alpha
             // from about 143 (0.75²·255) to 255.
-            Color shadow = new Color(0, 0, 0, gold.A);
+            Color shadow = new Color(0, 0, 0, (int)gold.A);
 
             // Draw tagline
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);

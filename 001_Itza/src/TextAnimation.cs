@@ -249,7 +249,7 @@ namespace Itza
             Color color = Settings.ForeColor * (1 - alpha);
             Color back = color;
             if (Settings.WithShadow)
-                back = Color.Black * (float)color.A;
+                back = Color.Black * (color.A / 255f);
             HelperFunctions.DrawText(spriteBatch, spriteFont, Text, position, color, back, scale);
         }
     }

@@ -100,8 +100,8 @@ namespace Itza
             Vector2 position = new Vector2(titleSafeArea.X + (titleSafeArea.Width - TrueTextSize.X) / 2,
                 titleSafeArea.Y + 25);
 
-            Color titleColor = new Color(255, 255, 0, TransitionAlpha);
-            Color shadowColor = new Color(0, 0, 0, titleColor.A);
+            Color titleColor = new Color(255, 255, 0, (int)TransitionAlpha);
+            Color shadowColor = new Color(0, 0, 0, (int)titleColor.A);
             // At full transition (position 1) the title sits 100 pixels above its resting place.
             position.Y -= transitionOffset * 100;
 

@@ -12,6 +12,12 @@ namespace ItzaData
         ,TileCombo
         ,PowerUpTitle
         ,NoSwaps
+        ,Mouse = PointsHover
+        ,LevelStart = LevelStartTitle
+        ,LevelEnd = LevelEndTitle
+        ,Single = TileCombo
+        ,TypeWriter = PowerUpTitle
+        ,LevelNotice = NoSwaps
     }
     
     /// <summary>
