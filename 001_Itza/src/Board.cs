@@ -474,11 +474,7 @@ namespace Itza
 							}
 							else
 							{
-								if (thisPlayer.HasConceded)
-								{
-                                    refresh = RemovePlayer(thisPlayer);
-								}
-                                else
+								if (!thisPlayer.HasConceded)
                                     NextLevel(thisPlayer, true);
 							}
 
@@ -490,6 +486,10 @@ namespace Itza
                                 if(thisPlayer.Profile.Gamer != null)
                                     SavedGame.SaveScore(Screen.ScreenManager, thisPlayer);
                             }
+
+                            // A conceded player is removed once the score is saved.
+                            if (thisPlayer.Status != PlayerStatusEnum.Won && thisPlayer.HasConceded)
+                                refresh = RemovePlayer(thisPlayer);
 						}
 						#endregion
 					}
