@@ -10,7 +10,7 @@ namespace Itza
 {
     /// <summary>
     /// Plays the game's sounds: one SoundEffect per AudioEffects member, read from
-    /// Content/Audio/[member].wav. Every sound playing is kept under a handle until it stops.
+    /// Content/Audio/[member].wav.
     /// </summary>
     public class AudioManager
     {
@@ -40,20 +40,21 @@ namespace Itza
         }
 
         /// <summary>
-        /// Starts a sound at the given volume (0 to 1) and returns its handle. Sounds that have
-        /// finished are let go first.
+        /// Plays a sound at the given volume (0 to 1). A loop is kept under the handle returned
+        /// until it is stopped; a sound played once is let go when it ends, and when too many
+        /// sounds play at once it is not heard.
         /// </summary>
         public int PlaySound(AudioEffects effect, float volume, bool loop)
         {
-            foreach (int handle in sounds.Keys.ToList())
+            if (!loop)
             {
-                if (sounds[handle].State == SoundState.Stopped)
-                    StopSound(handle);
+                effects[effect].Play(volume, 0f, 0f);
+                return 0;
             }
 
             SoundEffectInstance sound = effects[effect].CreateInstance();
             sound.Volume = volume;
-            sound.IsLooped = loop;
+            sound.IsLooped = true;
             sound.Play();
             sounds.Add(++lastHandle, sound);
             return lastHandle;
