@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -18,14 +17,6 @@ namespace Itza.Tests
         public FullGameTests(GameFixture game)
         {
             this.game = game;
-        }
-
-        /// <summary>
-        /// A private field of a screen, to see what it shows.
-        /// </summary>
-        static T Field<T>(object screen, string name)
-        {
-            return (T)screen.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
         }
 
         /// <summary>
@@ -107,29 +98,29 @@ namespace Itza.Tests
                 Select(2);
                 RunUntilFocused<ScoreboardsScreen>();
                 ScoreboardsScreen board = (ScoreboardsScreen)game.Focused;
-                game.RunUntil(() => Field<Borders>(board, "borders").Arrived);
-                Assert.Equal(1, Field<int>(board, "maxPages"));
-                Assert.Equal("Rival 9", Field<TopScoreEntry[]>(board, "page")[0].Gamertag);
+                game.RunUntil(() => GameFixture.Field<Borders>(board, "borders").Arrived);
+                Assert.Equal(1, GameFixture.Field<int>(board, "maxPages"));
+                Assert.Equal("Rival 9", GameFixture.Field<TopScoreEntry[]>(board, "page")[0].Gamertag);
 
                 game.Press(Keys.Right);
-                Assert.Equal(1, Field<int>(board, "pageIndex"));
-                Assert.Equal(me, Field<TopScoreEntry[]>(board, "page")[0].Gamertag);
-                Assert.Equal(11, Field<TopScoreEntry[]>(board, "page")[0].RankAtLastPageFill);
+                Assert.Equal(1, GameFixture.Field<int>(board, "pageIndex"));
+                Assert.Equal(me, GameFixture.Field<TopScoreEntry[]>(board, "page")[0].Gamertag);
+                Assert.Equal(11, GameFixture.Field<TopScoreEntry[]>(board, "page")[0].RankAtLastPageFill);
                 game.Press(Keys.Left);
-                Assert.Equal(0, Field<int>(board, "pageIndex"));
+                Assert.Equal(0, GameFixture.Field<int>(board, "pageIndex"));
 
                 // My Rank goes to the player's page; the filter keeps the player's own entry.
                 game.Press(Keys.X);
-                Assert.Equal(1, Field<int>(board, "pageIndex"));
-                Assert.Equal(me, Field<TopScoreEntry[]>(board, "page")[0].Gamertag);
+                Assert.Equal(1, GameFixture.Field<int>(board, "pageIndex"));
+                Assert.Equal(me, GameFixture.Field<TopScoreEntry[]>(board, "page")[0].Gamertag);
                 game.Press(Keys.X);
-                Assert.Equal(1, Field<int>(board, "maxSize"));
-                Assert.Equal(me, Field<TopScoreEntry[]>(board, "page")[0].Gamertag);
+                Assert.Equal(1, GameFixture.Field<int>(board, "maxSize"));
+                Assert.Equal(me, GameFixture.Field<TopScoreEntry[]>(board, "page")[0].Gamertag);
 
                 // The next difficulty's list is empty.
                 game.Press(Keys.Y);
-                Assert.Equal(0, Field<int>(board, "filterIndex"));
-                Assert.True(Field<bool>(board, "noScoreboards"));
+                Assert.Equal(0, GameFixture.Field<int>(board, "filterIndex"));
+                Assert.True(GameFixture.Field<bool>(board, "noScoreboards"));
                 game.Press(Keys.Escape);
                 RunUntilFocused<MainMenuScreen>();
             });
@@ -153,7 +144,7 @@ namespace Itza.Tests
                 Select(1);
                 RunUntilFocused<SelectPlayersScreen>();
                 GameScreen lobby = game.Focused;
-                game.RunUntil(() => Field<Borders>(lobby, "borders").Arrived);
+                game.RunUntil(() => GameFixture.Field<Borders>(lobby, "borders").Arrived);
                 game.Press(Keys.Enter);
                 game.Press(PlayerIndex.Two, Buttons.Start);
                 game.Press(PlayerIndex.Two, Buttons.A);
@@ -161,7 +152,7 @@ namespace Itza.Tests
                 game.Press(PlayerIndex.One, Buttons.A);
 
                 game.RunUntil(() => game.Focused is GameplayScreen);
-                Board board = Field<Board>(game.Focused, "board");
+                Board board = GameFixture.Field<Board>(game.Focused, "board");
                 Assert.Equal(GameMode.TwoPlayer, Instance.GameMode);
                 Assert.Equal(new PlayerIndex?[] { PlayerIndex.One, PlayerIndex.Two },
                     board.Players.Select(p => p.Profile.PlayerIndex));
@@ -179,7 +170,7 @@ namespace Itza.Tests
             game.ToMainMenu();
             Select(4);
             RunUntilFocused<MessageBoxScreen>();
-            Assert.StartsWith("You must be signed to Xbox Live", Field<string>(game.Focused, "message"));
+            Assert.StartsWith("You must be signed to Xbox Live", GameFixture.Field<string>(game.Focused, "message"));
             game.Press(Keys.Enter);
             RunUntilFocused<MainMenuScreen>();
 
@@ -221,7 +212,7 @@ namespace Itza.Tests
 
                 game.Press(Keys.Enter);
                 RunUntilFocused<SelectLevelScreen>();
-                Assert.Equal(3, Field<int>(game.Focused, "maxLevel"));
+                Assert.Equal(3, GameFixture.Field<int>(game.Focused, "maxLevel"));
                 game.Press(Keys.Escape);
                 RunUntilFocused<MainMenuScreen>();
             });

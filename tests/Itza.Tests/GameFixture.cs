@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Sybetra.Interface;
@@ -91,6 +92,14 @@ namespace Itza.Tests
                 return Manager.GetScreens().Last(s => s.ScreenState == ScreenState.TransitionOn
                     || s.ScreenState == ScreenState.Active);
             }
+        }
+
+        /// <summary>
+        /// Reads a private field, for state that nothing public shows.
+        /// </summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         public T Screen<T>() where T : GameScreen

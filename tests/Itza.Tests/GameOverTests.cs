@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -244,8 +243,7 @@ namespace Itza.Tests
         {
             get
             {
-                return (Board)typeof(GameplayScreen).GetField("board", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .GetValue(game.Screen<GameplayScreen>());
+                return GameFixture.Field<Board>(game.Screen<GameplayScreen>(), "board");
             }
         }
     }

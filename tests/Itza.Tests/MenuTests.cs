@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -53,7 +52,7 @@ namespace Itza.Tests
 
         static int Page(HelpScreen help)
         {
-            return (int)typeof(HelpScreen).GetField("page", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(help);
+            return GameFixture.Field<int>(help, "page");
         }
 
         void Back<T>(GameScreen closing) where T : GameScreen

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using ItzaData;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -44,7 +43,7 @@ namespace Itza.Tests
             Player p = Begin();
             Assert.Equal(1, p.Level.Number);
 
-            Tutorial tutorial = Field<Tutorial>(p, "tutorial");
+            Tutorial tutorial = GameFixture.Field<Tutorial>(p, "tutorial");
             void Task(int col, Keys key, TutorialTaskEnum next)
             {
                 MoveTo(p, col);
@@ -103,7 +102,7 @@ namespace Itza.Tests
 
             PowerUp powerUp = bar.PowerUps[0];
             Assert.Equal(PowerUpType.IxchelHealing, powerUp.Settings.PowerUpType);
-            float x = Field<Vector2>(powerUp, "to").X;
+            float x = GameFixture.Field<Vector2>(powerUp, "to").X;
             MoveTo(p, Enumerable.Range(0, types.Length).First(col => p.TilePositions[col, 0].X + 32 == x));
             game.RunUntil(() => bar.PowerUps.Count == 0);
             Assert.Equal(1, p.Points.Healing.Current);
@@ -151,7 +150,7 @@ namespace Itza.Tests
             game.RunUntil(() => p.LevelComplete.IsVisible);
             Assert.Equal(10 * (points.LevelBonus + (int)points.Timer + points.MaxSwaps + points.MaxShifts), points.CompletionBonus);
             Assert.Equal(points.Current, points.Total);
-            Assert.Equal(PowerUpType.FlightOfQuetzal, Field<PowerUp>(p.LevelComplete, "powerUp").Settings.PowerUpType);
+            Assert.Equal(PowerUpType.FlightOfQuetzal, GameFixture.Field<PowerUp>(p.LevelComplete, "powerUp").Settings.PowerUpType);
 
             game.Press(Keys.Enter);
             game.RunUntil(() => game.Focused is TrialEndedScreen);
@@ -179,7 +178,7 @@ namespace Itza.Tests
         Player Begin()
         {
             game.RunUntil(() => game.Focused is GameplayScreen);
-            Player p = Field<Board>(game.Focused, "board").Players[0];
+            Player p = GameFixture.Field<Board>(game.Focused, "board").Players[0];
             game.RunUntil(() => { game.Press(p.LevelStart.IsVisible ? Keys.Enter : Keys.None); return p.Tiles != null; });
             Settle(p);
             return p;
@@ -191,7 +190,7 @@ namespace Itza.Tests
         void Settle(Player p)
         {
             game.RunUntil(() => p.RealStatus != PlayerStatusEnum.Playing || !p.Points.IsIncrementing
-                && p.Tiles.Cast<Tile>().All(t => t == null || t.IsInPosition) && Field<IList>(p, "shiftColumns").Count == 0);
+                && p.Tiles.Cast<Tile>().All(t => t == null || t.IsInPosition) && GameFixture.Field<IList>(p, "shiftColumns").Count == 0);
         }
 
         void MoveTo(Player p, int col)
@@ -273,11 +272,6 @@ namespace Itza.Tests
         static bool HasPair(List<int>[] cols, int rows)
         {
             return cols.SelectMany(c => c.Take(rows)).GroupBy(t => t).Any(g => g.Count() > 1);
-        }
-
-        static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
     }
 }
