@@ -51,7 +51,7 @@ namespace Itza
         }
 
         /// <summary>
-        /// Cubic Bezier point by repeated linear interpolation: t of 0 gives p0, 1 gives p3, and
+        /// Cubic Bezier point by repeated linear interpolation: t of 0 gives p0, 1 gives p3 to within float rounding, and
         /// the control points p1 and p2 only bend the path.
         /// </summary>
         protected Vector2 BezierPoint(float t, Vector2 p0, Vector2 p1, Vector2 p2, Vector2 p3)
@@ -118,7 +118,7 @@ namespace Itza
             timer += (float)gameTime.ElapsedGameTime.TotalSeconds * movementSpeed;
             timer = MathHelper.Clamp(timer, 0f, 1f);
 
-            position = BezierPoint(timer, from, p1, p2, to);
+            position = (timer < 1f) ? BezierPoint(timer, from, p1, p2, to) : to;
         }
     }
 

@@ -1737,7 +1737,7 @@ namespace Itza
                     // and the Equals test for arrival can succeed. Without it the timer would pass
                     // 1 and the curve would overshoot the target.
                     movementTimer = MathHelper.Clamp(movementTimer, 0f, 1f);
-                    position = BezierPoint(movementTimer, from, p1, p2, to);
+                    position = (movementTimer < 1f) ? BezierPoint(movementTimer, from, p1, p2, to) : to;
 
                     if (effect != null)
                     {

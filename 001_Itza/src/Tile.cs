@@ -260,7 +260,7 @@ namespace Itza
 
         /// <summary>
         /// A cubic Bezier built by repeated Lerp (de Casteljau's method). t = 0 gives p0 and t = 1
-        /// gives p3.
+        /// gives p3 only to within float rounding.
         /// </summary>
         Vector2 BezierPoint(float t, Vector2 p0, Vector2 p1, Vector2 p2, Vector2 p3)
         {
@@ -442,7 +442,7 @@ namespace Itza
                     }
                     else
                     {
-                        movement = BezierPoint(timer, origin, p1, p2, position);
+                        movement = (timer < 1) ? BezierPoint(timer, origin, p1, p2, position) : position;
                     }
                 }
             }
