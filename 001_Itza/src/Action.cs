@@ -160,9 +160,8 @@ namespace Itza
                 this.sprite = SpriteManager.PowerUpSettings[25].Texture;
             }
 
-            // A quarter of the texture size is the centre of the sprite once it is drawn at the
-            // 0.5 scale below.
-            this.origin = new Vector2(this.sprite.Width / 4, this.sprite.Height / 4);
+            // The origin is in texture space, so the icon is drawn about its centre at any scale.
+            this.origin = new Vector2(this.sprite.Width / 2, this.sprite.Height / 2);
             this.color = new Color(255, 255, 255, 191);
 
             this.timer = 0;

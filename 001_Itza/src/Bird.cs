@@ -131,8 +131,9 @@ namespace Itza
         // Draw
         public override void Draw(SpriteBatch spriteBatch)
         {
-            // Once the bird is marked for removal it is no longer drawn.
-            if (toRemove)
+            // The bird is not drawn while it waits for its start delay, nor once it is marked for
+            // removal.
+            if (toRemove || start.Interval > 0)
                 return;
 
             sourceRect = new Rectangle(currentCol * width, 

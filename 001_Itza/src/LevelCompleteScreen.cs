@@ -226,8 +226,9 @@ namespace Itza
             }
             else
             {
-                // On a won game the game-won title and description reuse the fact fields. powerUp
-                // keeps whatever value it had before, and Draw shows it instead if it is not null.
+                // On a won game the game-won title and description reuse the fact fields, and no
+                // power-up is shown in their place.
+                powerUp = null;
                 mayanFactTitle = player.Level.GameWonTitle;
                 mayanFact = HelperFunctions.WrapText(helpFont, player.Level.GameWonDesc, backRect.Width - 80);
             }

@@ -204,7 +204,7 @@ namespace Itza
                 Instance.PlaySound(AudioEffects.Swap2, settings.EffectsVolume);
 
                 // Music volume is applied live for preview, even though the setting is not saved
-                // until Confirm. Cancel does not restore the earlier volume here.
+                // until Confirm. Cancel restores the saved volume.
                 Instance.AudioManager.MusicVolume = settings.MusicVolume;
             }
             else if (input.IsMenuLeft(ControllingPlayer, out playerIndex))
@@ -274,6 +274,7 @@ namespace Itza
             else if (input.IsMenuCancel(ControllingPlayer, out playerIndex))
             {
                 Instance.PlaySound(AudioEffects.MenuCancel);
+                Instance.AudioManager.MusicVolume = Options.Settings.MusicVolume;
                 CloseScreen();
             }
             else if (input.IsNewButtonPress(Buttons.Y, ControllingPlayer, out playerIndex) ||

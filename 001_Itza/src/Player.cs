@@ -1132,9 +1132,8 @@ namespace Itza
 						rainMode.FallRate.Timer += (float)gameTime.ElapsedGameTime.TotalSeconds;
 						if ( rainMode.FallRate.Timer >= rainMode.FallRate.Interval ) {
 							bool doThunder = false;
-							rainMode.Thunder.Timer += (float)gameTime.ElapsedGameTime.TotalSeconds;
-							// Thunder time is only added when a fall batch is due, so thunder is
-							// timed in fall batches rather than in real seconds.
+							// The seconds since the last fall batch count towards the thunder.
+							rainMode.Thunder.Timer += rainMode.FallRate.Timer;
 							if ( rainMode.Thunder.Timer >= rainMode.Thunder.Interval ) {
 								doThunder = true;
 								rainMode.Thunder.Timer = 0F;

@@ -516,8 +516,8 @@ namespace Itza
         }
 
         /// <summary>
-        /// Completes bonuses still flying: a pending heart gives one life and each action adds only
-        /// 1, whatever its Amount, whereas a landing in Update adds the full Amount.
+        /// Completes bonuses still flying: a pending heart gives one life and each action adds its
+        /// Amount, as a landing in Update does.
         /// </summary>
         private void AddRemainingActions()
         {
@@ -539,11 +539,11 @@ namespace Itza
                 {
                     if (action.ActionType == ActionTypeEnum.Swap)
                     {
-                        MaxSwaps += 1;
+                        MaxSwaps += action.Amount;
                     }
                     else
                     {
-                        MaxShifts += 1;
+                        MaxShifts += action.Amount;
                     }
                 }
 

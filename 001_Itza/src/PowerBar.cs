@@ -277,9 +277,8 @@ namespace Itza
         /// <param name="e">EventArgs of the event</param>
         private void PowerUpParticle_Created(Object Sender, EventArgs e)
         {
-            // Particles carry no player ID here, so every subscribed PowerBar adds every particle
-            // raised.
-            if (Sender == null)
+            // Only particles of power-ups from this bar's player are kept.
+            if (Sender == null || ((PowerUpEventArgs)e).PlayerID != playerID)
             {
                 return;
             }

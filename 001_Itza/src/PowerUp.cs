@@ -116,6 +116,11 @@ namespace Itza
         {
             get { return cursor; }
         }
+
+        public string PlayerID
+        {
+            get { return playerID; }
+        }
         
         public Vector2 Position
         {

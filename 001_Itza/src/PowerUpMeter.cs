@@ -81,7 +81,7 @@ namespace Itza
         float newH = (h * current + 1) / max;
         // Bottom-anchored 4 px above the frame's lower edge, measured from its centered top-left.
         Rectangle meterFill = new Rectangle(
-          (int)(position.X - sprite.Width / 2 + 2),
+          (int)(position.X - sprite.Width / 2 + 4),
           (int)(position.Y - sprite.Height / 2 + sprite.Height - newH - 4),
           sprite.Width - 8,
           (int)newH);

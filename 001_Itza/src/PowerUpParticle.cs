@@ -102,7 +102,7 @@ namespace Itza
                 return;
 
             if (Created != null)
-                Created(this, null);
+                Created(this, new PowerUpEventArgs(powerUp, powerUp.PlayerID));
         }
         #endregion
 

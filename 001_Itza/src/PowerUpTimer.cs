@@ -180,8 +180,7 @@ namespace Itza
 
         /// <summary>
         /// Undoes the effect for each type. Any failure, such as a missing effect or oldValue never
-        /// having been set, is swallowed, and the finally block still resets the state so the timer
-        /// can be started again.
+        /// having been set, is swallowed, and the finally block still marks the timer for removal.
         /// </summary>
         public void Stop()
         {
@@ -225,7 +224,7 @@ namespace Itza
                     pe.Terminate();
                 }
                 timer = 0;
-                toRemove = false;
+                toRemove = true;
                 started = false;
             }
         }

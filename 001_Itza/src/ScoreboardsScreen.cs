@@ -197,8 +197,11 @@ namespace Itza
                 }
                 try
                 {
-                    // Paging always refills from the full list, whatever filter is selected.
-                    Instance.mScores.fillPageFromFullList(listIndex, pageIndex, page);
+                    // The friends filter pages its own list; All Players and My Rank page the full list.
+                    if (filterIndex == 2)
+                        GetFilteredScoreList();
+                    else
+                        Instance.mScores.fillPageFromFullList(listIndex, pageIndex, page);
                 }
                 catch { }
                 curEntry = 0;
@@ -221,7 +224,10 @@ namespace Itza
                 }
                 try
                 {
-                    Instance.mScores.fillPageFromFullList(listIndex, pageIndex, page);
+                    if (filterIndex == 2)
+                        GetFilteredScoreList();
+                    else
+                        Instance.mScores.fillPageFromFullList(listIndex, pageIndex, page);
                 }
                 catch { }
                 curEntry = 0;

@@ -68,8 +68,7 @@ namespace Itza
             buttonB = new Button(content, font, Buttons.B, "Unready / Back");
             buttonY = new Button(content, font, Buttons.Y, "Random", Button.TextAlign.Left);
 
-            // These are static events, so the handlers keep this screen reachable as long as they
-            // remain subscribed.
+            // These are static events, so UnloadContent unsubscribes them when the screen is removed.
             SignedInGamer.SignedIn += SignedInGamer_SignedIn;
             SignedInGamer.SignedOut += SignedInGamer_SignedOut;
 
@@ -84,6 +83,14 @@ namespace Itza
             ready1 = ready2 = false;
 
             base.LoadContent();
+        }
+
+        public override void UnloadContent()
+        {
+            SignedInGamer.SignedIn -= SignedInGamer_SignedIn;
+            SignedInGamer.SignedOut -= SignedInGamer_SignedOut;
+
+            base.UnloadContent();
         }
 
         public override void HandleInput(InputState input)
@@ -428,8 +435,7 @@ namespace Itza
             if (borders.Arrived)
             {
                 string vs = "vs";
-                // The measured size is scaled by 1.25, although the text is drawn at 1.5 scale.
-                Vector2 vsSize = ScreenManager.Font.MeasureString(vs) * 1.25f;
+                Vector2 vsSize = ScreenManager.Font.MeasureString(vs) * 1.5f;
                 HelperFunctions.DrawText(sB, ScreenManager.Font, vs,
                     new Vector2(safe.X + (safe.Width - vsSize.X) / 2, safe.Y + (safe.Height - vsSize.Y - 100) / 2),
                     color, shadowColor, 1.5f);

@@ -472,13 +472,8 @@ namespace Itza
                     pe.Terminate();
                 foreach (ParticleEffect pe in Trails)
                     pe.Terminate();
-                // Explosions are only terminated while colored tiles are selected; with another
-                // tile type they keep whatever state they had.
-                if (Options.Settings.TileType == TileType.Colored)
-                {
-                    foreach (ParticleEffect pe in Explosions)
-                        pe.Terminate();
-                }
+                foreach (ParticleEffect pe in Explosions)
+                    pe.Terminate();
             }
             catch
             {

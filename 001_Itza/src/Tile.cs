@@ -229,13 +229,10 @@ namespace Itza
             this.row = Row;
         }
 
-        /// <summary>
-        /// playerNum is not copied and stays 0. Explosion effects on a copy therefore use effect
-        /// slot 0.
-        /// </summary>
         private void Copy(Tile Tile, Vector2 NewPosition)
         {
             playerID = Tile.playerID;
+            playerNum = Tile.playerNum;
             Type = Tile.Type;
             this.col = Tile.Col;
             this.row = Tile.Row;
@@ -394,7 +391,7 @@ namespace Itza
         /// <param name="gameTime">GameTime</param>
         public void Update(GameTime gameTime)
         {
-            if (isFading && alpha >= 255)
+            if (isFading && alpha >= 1)
             {
                 isFading = false;
                 alpha = 255;

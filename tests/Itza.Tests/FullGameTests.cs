@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -152,6 +153,7 @@ namespace Itza.Tests
                 game.Press(PlayerIndex.One, Buttons.A);
 
                 game.RunUntil(() => game.Focused is GameplayScreen);
+                Assert.Null(typeof(SignedInGamer).GetField("SignedIn", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
                 Board board = GameFixture.Field<Board>(game.Focused, "board");
                 Assert.Equal(GameMode.TwoPlayer, Instance.GameMode);
                 Assert.Equal(new PlayerIndex?[] { PlayerIndex.One, PlayerIndex.Two },

@@ -2,8 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using ItzaData;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -155,6 +157,62 @@ namespace Itza.Tests
             game.Press(Keys.Enter);
             game.RunUntil(() => game.Focused is TrialEndedScreen);
             Assert.True(p.Board.IsTrialEnded);
+
+            // Winning the game on the panel's next showing tells of the win, not of that power-up.
+            p.LevelComplete.Show(true);
+            Assert.Null(GameFixture.Field<PowerUp>(p.LevelComplete, "powerUp"));
+        }
+
+        [Fact]
+        public void AnActionBonusLandsOnItsCounterAndAddsItsAmountEvenWhenItsCurveEndsAHairOff()
+        {
+            Player p = Play(2);
+            Points points = p.Points;
+            int swaps = points.MaxSwaps;
+            points.AddSwaps(p.Cursors[0], 3);
+            Action flight = GameFixture.Field<ActionManager>(points, "actions").Single();
+            // A far control point leaves the curve's end a float-rounding hair beside the counter.
+            typeof(BezierSprite).GetField("p2", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(flight, new Vector2(-1000.1f, -1000.1f));
+            game.RunUntil(() => points.MaxSwaps == swaps + 3, 100);
+            Assert.True(flight.ToRemove);
+        }
+
+        [Fact]
+        public void SerpentBiteSwitchesTheCursorsUntilItsTimeRunsOut()
+        {
+            Player p = Play(2);
+            p.Points.TimerEnabled = false;
+            new PowerUpTimer(p, new PowerUp(PowerUpType.SerpentBite));
+            Assert.True(p.Cursors.IsSwitched);
+            game.RunUntil(() => !p.Cursors.IsSwitched, 200);
+        }
+
+        [Fact]
+        public void ABirdIsDrawnOnlyOnceItsStartDelayHasPassed()
+        {
+            Player p = Play(2);
+            GraphicsDevice device = game.Game.GraphicsDevice;
+            Bird bird = new Bird(new Vector2(50, 50), p.Board.Viewport, 500);
+            int Drawn(double seconds)
+            {
+                bird.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(seconds)));
+                using (RenderTarget2D target = new RenderTarget2D(device, 100, 100))
+                using (SpriteBatch batch = new SpriteBatch(device))
+                {
+                    device.SetRenderTarget(target);
+                    device.Clear(Color.Transparent);
+                    batch.Begin();
+                    bird.Draw(batch);
+                    batch.End();
+                    device.SetRenderTarget(null);
+                    Color[] pixels = new Color[100 * 100];
+                    target.GetData(pixels);
+                    return pixels.Count(c => c.A > 0);
+                }
+            }
+            Assert.Equal(0, Drawn(0.49));
+            Assert.NotEqual(0, Drawn(0.02));
         }
 
         /// <summary>
