@@ -70,7 +70,7 @@ namespace Itza
             {
                 if (container.FileExists(filePath))
                 {
-                    Stream stream = container.OpenFile(filePath, FileMode.Open);
+                    using Stream stream = container.OpenFile(filePath, FileMode.Open);
                     BinaryReader reader = new BinaryReader(stream);
                     Itza.Instance.mScores = new TopScoreListContainer(reader);
                     reader.Close();
@@ -117,7 +117,7 @@ namespace Itza
 
             try
             {
-                FileStream stream = (FileStream)container.OpenFile(filePath, FileMode.Create);
+                using FileStream stream = (FileStream)container.OpenFile(filePath, FileMode.Create);
                 BinaryWriter writer = new BinaryWriter(stream);
                 Itza.Instance.mScores.save(writer);
                 writer.Close();
@@ -204,7 +204,7 @@ namespace Itza
             string filePath = Itza.Instance.FileSave;
             try
             {
-                FileStream stream = (FileStream)gameContainer.OpenFile(filePath, FileMode.Create);
+                using FileStream stream = (FileStream)gameContainer.OpenFile(filePath, FileMode.Create);
                 XmlSerializer serializer = new XmlSerializer(typeof(SavedGameSettings));
                 serializer.Serialize(stream, Settings);
                 stream.Close();
@@ -250,7 +250,7 @@ namespace Itza
             {
                 if (gameContainer.FileExists(filePath))
                 {
-                    FileStream stream = (FileStream)gameContainer.OpenFile(filePath, FileMode.OpenOrCreate, FileAccess.Read); ;
+                    using FileStream stream = (FileStream)gameContainer.OpenFile(filePath, FileMode.OpenOrCreate, FileAccess.Read); ;
                     XmlSerializer serializer = new XmlSerializer(typeof(SavedGameSettings));
                     settings = (SavedGameSettings)serializer.Deserialize(stream);
                     stream.Close();
