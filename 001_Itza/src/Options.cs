@@ -39,7 +39,7 @@ namespace Itza
 
             try
             {
-                Stream stream = container.OpenFile(FileOptions, FileMode.Create);
+                using Stream stream = container.OpenFile(FileOptions, FileMode.Create);
                 XmlSerializer serializer = new XmlSerializer(typeof(Settings));
                 serializer.Serialize(stream, Settings);
                 stream.Close();
@@ -67,7 +67,7 @@ namespace Itza
             {
                 if (container.FileExists(FileOptions))
                 {
-                    Stream stream = container.OpenFile(FileOptions, FileMode.Open, FileAccess.Read);
+                    using Stream stream = container.OpenFile(FileOptions, FileMode.Open, FileAccess.Read);
                     XmlSerializer serializer = new XmlSerializer(typeof(Settings));
                     Settings = (Settings)serializer.Deserialize(stream);
                     stream.Close();
