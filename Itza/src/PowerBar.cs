@@ -299,10 +299,10 @@ namespace Itza
             // Endless mode looks at only the first 12 PowerUpSettings entries and other modes at
             // 24. The index i is later cast to PowerUpType, so the settings order must match the
             // enum order.
-            int max = 24;
+            int max = SpriteManager.MAX_POWERUPS;
             if (Instance.GameMode == GameMode.Endless)
             {
-                max = 12;
+                max = SpriteManager.MAX_POWERUPS_1PLAYER;
             }
             List<int> reRoll = new List<int>( max );
             // If PowerUpSettings has fewer entries than max, the exception ends the loop. The
