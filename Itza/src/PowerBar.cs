@@ -341,8 +341,7 @@ namespace Itza
                 if (reRoll.Count > 0)
                 {
                     int which = HelperFunctions.Random.Next(0, reRoll.Count);
-                    PowerUp pt = new PowerUp(playerID, (PowerUpType)reRoll[which]);
-                    powerUps.Add(pt);
+                    powerUps.Add(new PowerUp(playerID, (PowerUpType)reRoll[which]));
 
                     reRoll.Clear();
                 }
