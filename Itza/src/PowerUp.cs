@@ -747,8 +747,7 @@ namespace Itza
         {
             // With maxRows 0, which happens when no player is set, this asks for rows -1 to 0. The
             // player check inside RemoveTiles returns first in that case.
-            bool result = RemoveTiles(maxRows - 1, maxRows, false, true);
-            return result;
+            return RemoveTiles(maxRows - 1, maxRows, false, true);
         }
 
         //***********************************************************************************
@@ -786,8 +785,7 @@ namespace Itza
         //***********************************************************************************
         private bool YalukLightning()
         {
-            bool result = RemoveTiles(0, maxRows, true, false);
-            return result;
+            return RemoveTiles(0, maxRows, true, false);
         }
 
         //***********************************************************************************
