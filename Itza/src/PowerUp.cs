@@ -770,7 +770,7 @@ namespace Itza
                     //Stretch the emitters across the board
                     foreach (LineEmitter emitter in rumble)
                     {
-                        emitter.Length = (float)player.Viewport.Width;
+                        emitter.Length = player.Viewport.Width;
                     }
                     rumble.Trigger(new Vector2(player.Viewport.X + player.Viewport.Width / 2, player.Viewport.Y + 80));
                 }
