@@ -66,10 +66,10 @@ namespace Itza
     /// <summary>
     /// Draw the meter sprite and value.
     /// </summary>
-    public void Draw(SpriteBatch spriteBatch, Vector2 Position)
+    public void Draw(SpriteBatch spriteBatch, Vector2 point)
     {
       // Drawn 50 px right of the given point; the frame is centered on the result.
-      position = new Vector2(Position.X + 50, Position.Y);
+      position = new Vector2(point.X + 50, point.Y);
 
       // Nothing is filled when the meter is empty or max is zero, which also avoids dividing by
       // zero.
