@@ -164,7 +164,7 @@ namespace Itza
 				// The rain effect's first emitter is assumed to be a LineEmitter; its length
 				// tracks the viewport width so the rain spans the whole board.
 				if ( RainMode.Effect != null ) {
-					((ProjectMercury.Emitters.LineEmitter)((List<ProjectMercury.Emitters.Emitter>)RainMode.Effect)[ 0 ]).Length = viewport.Width;
+					((ProjectMercury.Emitters.LineEmitter)RainMode.Effect[ 0 ]).Length = viewport.Width;
 				}
 			}
 		}
@@ -1044,8 +1044,8 @@ namespace Itza
 					for ( int i = 0; i < posList.Count; i++ ) {
 						Vector2 pos = posList[ i ];
 						if ( i == 0 ) minX = maxX = pos.X;
-						if ( pos.X < minX ) minX = (float)pos.X;
-						else if ( pos.X > maxX ) maxX = (float)pos.X;
+						if ( pos.X < minX ) minX = pos.X;
+						else if ( pos.X > maxX ) maxX = pos.X;
 						points.Increment( tilePoints );
 						points.PowerBar.Current += 2;
 					}
@@ -1054,7 +1054,7 @@ namespace Itza
 						int combo = centerList.Count / 2;
 						int totalPoints = tilePoints * posList.Count;
 						textAnimation.Add( new TextAnimation( TextEffectsEnum.Single, "Combo x" + combo.ToString() + "\n   +" + totalPoints.ToString(),
-							new Vector2( minX + ( ( maxX - minX ) / 2 ), (float)posList[ 0 ].Y - 30 ), viewport ) );
+							new Vector2( minX + ( ( maxX - minX ) / 2 ), posList[ 0 ].Y - 30 ), viewport ) );
 					}
 				}
 			}
