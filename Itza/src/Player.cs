@@ -236,7 +236,7 @@ namespace Itza
 			this.number = Board.Players.Count;
 			this.board = Board;
 			this.profile = Profile;
-			this.points = new Points( this, 9, 9 );							// Start with 9 swaps and shifts
+			this.points = new Points( this, Points.ACTIONS_MAX, Points.ACTIONS_MAX );							// Start with 9 swaps and shifts
 			this.levelStart = new LevelStartScreen( this );
 			this.levelComplete = new LevelCompleteScreen( this );
 			this.textAnimation = new TextAnimationManager();
@@ -388,7 +388,7 @@ namespace Itza
 			// The tile starts above the screen, higher for each column further right. For example,
 			// column 2 starts at y = -480 and column 0 at y = 0, so the columns arrive one after
 			// another.
-			tile.Move( new Vector2( tile.Position.X, (float)( -(60 * col * 4) ) ), tile.Position, 0.65F );
+			tile.Move( new Vector2( tile.Position.X, -( SpriteManager.TILE_HEIGHT * col * 4 ) ), tile.Position, 0.65F );
 			// TilesRemoved goes down for each created tile and up for each explosion, so it tracks
 			// the net count.
 			points.TilesRemoved--;
@@ -406,9 +406,9 @@ namespace Itza
 			ClearSelections();
 			// Each tile is 64 by 60 with a 3-pixel gap, giving a 67 by 63 pitch. The grid is
 			// centred horizontally and sits 10 pixels above the bottom of the viewport.
-			int width = level.Cols * 64, height = level.Rows * 60;
-			startPos = new Vector2( viewport.X + ( viewport.Width - width - ( ( level.Cols - 1 ) * 3 ) ) / 2,
-				viewport.Y + ( viewport.Height - height - ( ( level.Rows - 1 ) * 3 ) - 10 ) );
+			int width = level.Cols * SpriteManager.TILE_WIDTH, height = level.Rows * SpriteManager.TILE_HEIGHT;
+			startPos = new Vector2( viewport.X + ( viewport.Width - width - ( ( level.Cols - 1 ) * SpriteManager.TILE_SPACER_X ) ) / 2,
+				viewport.Y + ( viewport.Height - height - ( ( level.Rows - 1 ) * SpriteManager.TILE_SPACER_Y ) - 10 ) );
 			for ( int row = 0; row < Level.Rows; row++ ) {
 				for ( int col = 0; col < Level.Cols; col++ ) {
 					tilePositions[ col, row ] = new Vector2( startPos.X + ( col * 67 ), startPos.Y + ( row * 63 ) );
@@ -583,9 +583,9 @@ namespace Itza
 			if ( Options.Settings.ShowTutorial && Instance.GameMode == GameMode.SinglePlayer && level.Number == 1 )
 				tutorial = new Tutorial( this );
 			else tutorial = null;
-			int width = Level.Cols * 64, height = Level.Rows * 60;
-			this.startPos = new Vector2( viewport.X + ( viewport.Width - width - ( ( Level.Cols - 1 ) * 3 ) ) / 2,
-				viewport.Y + ( viewport.Height - height - ( ( Level.Rows - 1 ) * 3 ) - 10 ) );
+			int width = Level.Cols * SpriteManager.TILE_WIDTH, height = Level.Rows * SpriteManager.TILE_HEIGHT;
+			this.startPos = new Vector2( viewport.X + ( viewport.Width - width - ( ( Level.Cols - 1 ) * SpriteManager.TILE_SPACER_X ) ) / 2,
+				viewport.Y + ( viewport.Height - height - ( ( Level.Rows - 1 ) * SpriteManager.TILE_SPACER_Y ) - 10 ) );
 			int totalCount = Level.Cols * Level.Rows;
 			List<int> tilesRemaining = new List<int>( totalCount );
 

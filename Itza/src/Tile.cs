@@ -98,8 +98,8 @@ namespace Itza
                 // tile type and the row is the current TileType setting. Type 3 with Colored (1)
                 // gives (192, 60). Tiles built earlier keep their rectangle when the setting
                 // changes.
-                rect = new Rectangle(64 * type, 60 * (byte)Options.Settings.TileType, 64, 60);
-                blankRect = new Rectangle(0, 0, 64, 60);
+                rect = new Rectangle(SpriteManager.TILE_WIDTH * type, SpriteManager.TILE_HEIGHT * (byte)Options.Settings.TileType, SpriteManager.TILE_WIDTH, SpriteManager.TILE_HEIGHT);
+                blankRect = new Rectangle(0, 0, SpriteManager.TILE_WIDTH, SpriteManager.TILE_HEIGHT);
             }
         }
         
@@ -304,7 +304,7 @@ namespace Itza
             Move(From, Vector2.Zero, 1.1f);
             // This overrides the Vector2.Zero target set by Move. The Y is past the bottom border,
             // so the tile leaves the visible area.
-            position = new Vector2(Viewport.X + HelperFunctions.Random.Next(0, Viewport.X + Viewport.Width) - 64, Viewport.Y + Viewport.Height + SpriteManager.Borders[3].Height + 10);
+            position = new Vector2(Viewport.X + HelperFunctions.Random.Next(0, Viewport.X + Viewport.Width) - SpriteManager.TILE_WIDTH, Viewport.Y + Viewport.Height + SpriteManager.Borders[3].Height + 10);
 
             p1 = new Vector2(p.X * HelperFunctions.RandomFloat(0.1f, 1.5f), p.Y * HelperFunctions.RandomFloat(0.1f, 0.5f));
             p2 = new Vector2(p.X * HelperFunctions.RandomFloat(0.5f, 2.0f), p.Y * HelperFunctions.RandomFloat(0.5f, 1.0f));
@@ -347,7 +347,7 @@ namespace Itza
 
             if (showExplosionEffects)
             {
-                SpriteManager.Effects[playerNum][3].Trigger(Center);
+                SpriteManager.Effects[playerNum][(int)Sprite.StarExplosion].Trigger(Center);
                 
                  if (Options.Settings.TileType == TileType.Normal)
                  {
@@ -449,7 +449,7 @@ namespace Itza
         {
             // Skips tiles more than one tile height above the screen, which includes the (-100,
             // -100) start of a fresh move.
-            if (movement.Y < -60)
+            if (movement.Y < -SpriteManager.TILE_HEIGHT)
             {
                 return;
             }
