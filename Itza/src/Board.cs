@@ -202,9 +202,6 @@ namespace Itza
 		{
 			viewport = Screen.ScreenManager.GraphicsDevice.Viewport;
 
-			int halfWidth = viewport.Width / 2;
-			int halfHeight = viewport.Height / 2;
-
 			Rectangle safe = viewport.TitleSafeArea;
 			int width = safe.Width / 2;
 
@@ -527,7 +524,6 @@ namespace Itza
 		public void Draw(GameScreen screen)
 		{
             Color white = new Color(255, 255, 255, (int)screen.TransitionAlpha);
-            Color black = new Color(0, 0, 0, (int)screen.TransitionAlpha);
 
 			spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 			try

@@ -651,8 +651,7 @@ namespace Itza
 			this.isClearing = false;
 
 			// Show the level text
-			TextAnimation anim = new TextAnimation( TextEffectsEnum.LevelStart, "Level " + level.Stage, Vector2.Zero, viewport );
-			textAnimation.Add( anim );
+			textAnimation.Add( new TextAnimation( TextEffectsEnum.LevelStart, "Level " + level.Stage, Vector2.Zero, viewport ) );
 			SpriteManager.Effects[ number ][ (int)Sprite.SparkleBlue ].Terminate();
 			if ( tutorial != null ) tutorial.Start();
 			// Clearing this flag last lets Update run only once the whole grid and all state have
@@ -670,8 +669,7 @@ namespace Itza
 				if ( tiles[ col, row ] != null ) {
 					// Copies are taken before the column is blanked, so the positions below still
 					// hold the old screen locations to animate from.
-					Tile tile = new Tile(tiles[col, row], tilePositions[col, row]);
-					colTiles.Add( tile );
+					colTiles.Add( new Tile(tiles[col, row], tilePositions[col, row]) );
 				}
 			}
 			if ( colTiles.Count == 0 ) return;	// nothing to move
@@ -710,9 +708,8 @@ namespace Itza
 						// The two bottom rows explode one after another, each 75 ms later than the
 						// one before; the hidden rows above move off the viewport instead.
 						if ( row >= MaxRows - 1 ) {
-							bool sound = true;
 							addon += 75F;
-							tile.Explode( addon, new RumbleValues( 0.25F, 0.0F, 75 ), cursors[ 0 ], sound, true );
+							tile.Explode( addon, new RumbleValues( 0.25F, 0.0F, 75 ), cursors[ 0 ], true, true );
 						}
 						else tile.Move( viewport, tile.Position );
 					}
