@@ -939,7 +939,7 @@ namespace Itza
 				this.points.SwapUsed();
 				Instance.PlaySound( AudioEffects.Move );
 			}
-			else {				// shift tiles this.cursor.Row in the bottom row ( left and right )
+			else {				// shift tiles cursor.Row in the bottom row ( left and right )
 				if ( tutorial != null ) {
 					Tile tile = tiles[ cursor.Col, cursor.Row ];
 					if ( tile == null || tile != tutorial.RequiredTile || tutorial.CurrentTask != TutorialTaskEnum.SwapTilesHorizontally )
@@ -973,7 +973,7 @@ namespace Itza
 				Instance.PlaySound( AudioEffects.Shift );
 			}
 			cursor.MoveToValidTile( tiles );
-			CheckRemainingTiles();	// See if swapping has caused this.points to change
+			CheckRemainingTiles();	// See if swapping has caused points to change
 			return true;
 		}
 
@@ -1027,13 +1027,13 @@ namespace Itza
 				// multiplier is half the number of columns; each tile scores 100 and adds 2 to the
 				// power bar.
 				if ( centerList.Count > 0 && centerList.Count % 2 == 0 ) {	// 2 or 4 columns (at least 3 tiles in a contiguous row needed)
-					int type = 0;
+					int count = 0;
 					foreach ( int col in centerList ) {
-						type++;
+						count++;
 						Tile tile = tiles[ col, MaxRows ];
 						// Every second tile in the combo is passed true as the last argument to
 						// Explode, and every other tile is passed false.
-						if ( tile != null ) tile.Explode( cursors[ 0 ], true, type % 2 == 0 );
+						if ( tile != null ) tile.Explode( cursors[ 0 ], true, count % 2 == 0 );
 						ShiftDown( col, true );
 					}
 					int tilePoints = 100;
