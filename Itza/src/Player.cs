@@ -164,7 +164,7 @@ namespace Itza
 				// The rain effect's first emitter is assumed to be a LineEmitter; its length
 				// tracks the viewport width so the rain spans the whole board.
 				if ( RainMode.Effect != null ) {
-					((ProjectMercury.Emitters.LineEmitter)((List<ProjectMercury.Emitters.Emitter>)RainMode.Effect)[ 0 ]).Length = viewport.Width;
+					((ProjectMercury.Emitters.LineEmitter)RainMode.Effect[ 0 ]).Length = viewport.Width;
 				}
 			}
 		}
@@ -236,7 +236,7 @@ namespace Itza
 			this.number = Board.Players.Count;
 			this.board = Board;
 			this.profile = Profile;
-			this.points = new Points( this, 9, 9 );							// Start with 9 swaps and shifts
+			this.points = new Points( this, Points.ACTIONS_MAX, Points.ACTIONS_MAX );							// Start with 9 swaps and shifts
 			this.levelStart = new LevelStartScreen( this );
 			this.levelComplete = new LevelCompleteScreen( this );
 			this.textAnimation = new TextAnimationManager();
@@ -388,7 +388,7 @@ namespace Itza
 			// The tile starts above the screen, higher for each column further right. For example,
 			// column 2 starts at y = -480 and column 0 at y = 0, so the columns arrive one after
 			// another.
-			tile.Move( new Vector2( tile.Position.X, (float)( -(60 * col * 4) ) ), tile.Position, 0.65F );
+			tile.Move( new Vector2( tile.Position.X, -( SpriteManager.TILE_HEIGHT * col * 4 ) ), tile.Position, 0.65F );
 			// TilesRemoved goes down for each created tile and up for each explosion, so it tracks
 			// the net count.
 			points.TilesRemoved--;
@@ -406,9 +406,9 @@ namespace Itza
 			ClearSelections();
 			// Each tile is 64 by 60 with a 3-pixel gap, giving a 67 by 63 pitch. The grid is
 			// centred horizontally and sits 10 pixels above the bottom of the viewport.
-			int width = level.Cols * 64, height = level.Rows * 60;
-			startPos = new Vector2( viewport.X + ( viewport.Width - width - ( ( level.Cols - 1 ) * 3 ) ) / 2,
-				viewport.Y + ( viewport.Height - height - ( ( level.Rows - 1 ) * 3 ) - 10 ) );
+			int width = level.Cols * SpriteManager.TILE_WIDTH, height = level.Rows * SpriteManager.TILE_HEIGHT;
+			startPos = new Vector2( viewport.X + ( viewport.Width - width - ( ( level.Cols - 1 ) * SpriteManager.TILE_SPACER_X ) ) / 2,
+				viewport.Y + ( viewport.Height - height - ( ( level.Rows - 1 ) * SpriteManager.TILE_SPACER_Y ) - 10 ) );
 			for ( int row = 0; row < Level.Rows; row++ ) {
 				for ( int col = 0; col < Level.Cols; col++ ) {
 					tilePositions[ col, row ] = new Vector2( startPos.X + ( col * 67 ), startPos.Y + ( row * 63 ) );
@@ -583,9 +583,9 @@ namespace Itza
 			if ( Options.Settings.ShowTutorial && Instance.GameMode == GameMode.SinglePlayer && level.Number == 1 )
 				tutorial = new Tutorial( this );
 			else tutorial = null;
-			int width = Level.Cols * 64, height = Level.Rows * 60;
-			this.startPos = new Vector2( viewport.X + ( viewport.Width - width - ( ( Level.Cols - 1 ) * 3 ) ) / 2,
-				viewport.Y + ( viewport.Height - height - ( ( Level.Rows - 1 ) * 3 ) - 10 ) );
+			int width = Level.Cols * SpriteManager.TILE_WIDTH, height = Level.Rows * SpriteManager.TILE_HEIGHT;
+			this.startPos = new Vector2( viewport.X + ( viewport.Width - width - ( ( Level.Cols - 1 ) * SpriteManager.TILE_SPACER_X ) ) / 2,
+				viewport.Y + ( viewport.Height - height - ( ( Level.Rows - 1 ) * SpriteManager.TILE_SPACER_Y ) - 10 ) );
 			int totalCount = Level.Cols * Level.Rows;
 			List<int> tilesRemaining = new List<int>( totalCount );
 
@@ -651,8 +651,7 @@ namespace Itza
 			this.isClearing = false;
 
 			// Show the level text
-			TextAnimation anim = new TextAnimation( TextEffectsEnum.LevelStart, "Level " + level.Stage, Vector2.Zero, viewport );
-			textAnimation.Add( anim );
+			textAnimation.Add( new TextAnimation( TextEffectsEnum.LevelStart, "Level " + level.Stage, Vector2.Zero, viewport ) );
 			SpriteManager.Effects[ number ][ (int)Sprite.SparkleBlue ].Terminate();
 			if ( tutorial != null ) tutorial.Start();
 			// Clearing this flag last lets Update run only once the whole grid and all state have
@@ -670,8 +669,7 @@ namespace Itza
 				if ( tiles[ col, row ] != null ) {
 					// Copies are taken before the column is blanked, so the positions below still
 					// hold the old screen locations to animate from.
-					Tile tile = new Tile(tiles[col, row], tilePositions[col, row]);
-					colTiles.Add( tile );
+					colTiles.Add( new Tile(tiles[col, row], tilePositions[col, row]) );
 				}
 			}
 			if ( colTiles.Count == 0 ) return;	// nothing to move
@@ -710,9 +708,8 @@ namespace Itza
 						// The two bottom rows explode one after another, each 75 ms later than the
 						// one before; the hidden rows above move off the viewport instead.
 						if ( row >= MaxRows - 1 ) {
-							bool sound = true;
 							addon += 75F;
-							tile.Explode( addon, new RumbleValues( 0.25F, 0.0F, 75 ), cursors[ 0 ], sound, true );
+							tile.Explode( addon, new RumbleValues( 0.25F, 0.0F, 75 ), cursors[ 0 ], true, true );
 						}
 						else tile.Move( viewport, tile.Position );
 					}
@@ -942,7 +939,7 @@ namespace Itza
 				this.points.SwapUsed();
 				Instance.PlaySound( AudioEffects.Move );
 			}
-			else {				// shift tiles this.cursor.Row in the bottom row ( left and right )
+			else {				// shift tiles cursor.Row in the bottom row ( left and right )
 				if ( tutorial != null ) {
 					Tile tile = tiles[ cursor.Col, cursor.Row ];
 					if ( tile == null || tile != tutorial.RequiredTile || tutorial.CurrentTask != TutorialTaskEnum.SwapTilesHorizontally )
@@ -976,7 +973,7 @@ namespace Itza
 				Instance.PlaySound( AudioEffects.Shift );
 			}
 			cursor.MoveToValidTile( tiles );
-			CheckRemainingTiles();	// See if swapping has caused this.points to change
+			CheckRemainingTiles();	// See if swapping has caused points to change
 			return true;
 		}
 
@@ -1030,13 +1027,13 @@ namespace Itza
 				// multiplier is half the number of columns; each tile scores 100 and adds 2 to the
 				// power bar.
 				if ( centerList.Count > 0 && centerList.Count % 2 == 0 ) {	// 2 or 4 columns (at least 3 tiles in a contiguous row needed)
-					int type = 0;
+					int count = 0;
 					foreach ( int col in centerList ) {
-						type++;
+						count++;
 						Tile tile = tiles[ col, MaxRows ];
 						// Every second tile in the combo is passed true as the last argument to
 						// Explode, and every other tile is passed false.
-						if ( tile != null ) tile.Explode( cursors[ 0 ], true, type % 2 == 0 );
+						if ( tile != null ) tile.Explode( cursors[ 0 ], true, count % 2 == 0 );
 						ShiftDown( col, true );
 					}
 					int tilePoints = 100;
@@ -1044,8 +1041,8 @@ namespace Itza
 					for ( int i = 0; i < posList.Count; i++ ) {
 						Vector2 pos = posList[ i ];
 						if ( i == 0 ) minX = maxX = pos.X;
-						if ( pos.X < minX ) minX = (float)pos.X;
-						else if ( pos.X > maxX ) maxX = (float)pos.X;
+						if ( pos.X < minX ) minX = pos.X;
+						else if ( pos.X > maxX ) maxX = pos.X;
 						points.Increment( tilePoints );
 						points.PowerBar.Current += 2;
 					}
@@ -1054,7 +1051,7 @@ namespace Itza
 						int combo = centerList.Count / 2;
 						int totalPoints = tilePoints * posList.Count;
 						textAnimation.Add( new TextAnimation( TextEffectsEnum.Single, "Combo x" + combo.ToString() + "\n   +" + totalPoints.ToString(),
-							new Vector2( minX + ( ( maxX - minX ) / 2 ), (float)posList[ 0 ].Y - 30 ), viewport ) );
+							new Vector2( minX + ( ( maxX - minX ) / 2 ), posList[ 0 ].Y - 30 ), viewport ) );
 					}
 				}
 			}
