@@ -20,8 +20,6 @@ namespace Itza
     /// </summary>
     class GameOverScreen : MenuScreen
     {
-        #region 6. Edited New GameScreens
-
         #region Fields
 
         /// <summary>
@@ -166,8 +164,6 @@ namespace Itza
 
             base.Draw(gameTime);
         }
-
-        #endregion
 
         #endregion
     }
