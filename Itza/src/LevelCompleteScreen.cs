@@ -49,7 +49,7 @@ namespace Itza
         string mayanFactTitle;
         string powerupDesc;
 
-        int curScore;
+        int linesShown;
         Rectangle backRect;
         #endregion
 
@@ -167,16 +167,16 @@ namespace Itza
                 // Only the first 12 power-up settings are checked in one-player mode and 24 in
                 // two-player mode. Each setting's UnlockLevel holds index 0 for one player and
                 // index 1 for two players.
-                int numOfPowerUps = 24;
+                int numOfPowerUps = SpriteManager.MAX_POWERUPS;
                 if (Instance.GameMode == GameMode.OnePlayer)
                 {
-                    numOfPowerUps = 12;
+                    numOfPowerUps = SpriteManager.MAX_POWERUPS_1PLAYER;
                 }
 
-                int power = 0; //one player
+                int modeIndex = 0; //one player
                 if (Instance.GameMode == GameMode.TwoPlayer)
                 {
-                    power = 1;
+                    modeIndex = 1;
                 }
 
                 powerUp = null;
@@ -185,7 +185,7 @@ namespace Itza
                     ItzaData.PowerUpSettings p = SpriteManager.PowerUpSettings[i];
                     // The first setting whose unlock level equals the current power bar level
                     // wins, so at most one power-up is shown per level.
-                    if (p.UnlockLevel[power] == player.Points.PowerBar.Level)
+                    if (p.UnlockLevel[modeIndex] == player.Points.PowerBar.Level)
                     {
                         powerUp = new PowerUp(p.PowerUpType);
                         break;
@@ -233,10 +233,10 @@ namespace Itza
                 mayanFact = HelperFunctions.WrapText(helpFont, player.Level.GameWonDesc, backRect.Width - 80);
             }
 
-            // Resetting curScore to 0 hides all three score lines again, so the reveal restarts on
+            // Resetting linesShown to 0 hides all three score lines again, so the reveal restarts on
             // every Show.
             timer = 0;
-            curScore = 0;
+            linesShown = 0;
             visible = true;
         }
 
@@ -256,14 +256,14 @@ namespace Itza
             if (!visible)
                 return;
 
-            // curScore counts revealed lines from 0 to 3. Once it reaches 3 the timer stops and no
+            // linesShown counts revealed lines from 0 to 3. Once it reaches 3 the timer stops and no
             // further clicks play.
-            if (curScore < 3)
+            if (linesShown < 3)
             {
                 timer += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
                 if (timer > interval)
                 {
-                    ++curScore;
+                    ++linesShown;
                     timer = 0;
                     Instance.PlaySound(AudioEffects.MenuClick);
                 }
@@ -296,7 +296,7 @@ namespace Itza
 
             // Labels sit 140 pixels left of centre. Values are drawn 120 pixels right of centre
             // with their origin set to the text width, so they are right-aligned at that point.
-            if (curScore >= 1)
+            if (linesShown >= 1)
             {
                 HelperFunctions.DrawText(spriteBatch, helpFont, levelScoreText,
                     new Vector2(backRect.X + backRect.Width / 2 - 140, backRect.Y + 90),
@@ -311,7 +311,7 @@ namespace Itza
                     Color.LightCyan, Color.Black, 1.0f, new Vector2(textSize.X, 0));
             }
 
-            if (curScore >= 2)
+            if (linesShown >= 2)
             {
                 HelperFunctions.DrawText(spriteBatch, helpFont, levelBonusText,
                     new Vector2(backRect.X + backRect.Width / 2 - 140, backRect.Y + 120),
@@ -326,7 +326,7 @@ namespace Itza
                     Color.LightCyan, Color.Black, 1.0f, new Vector2(textSize.X, 0));
             }
 
-            if (curScore >= 3)
+            if (linesShown >= 3)
             {
                 HelperFunctions.DrawText(spriteBatch, helpFont, totalScoreText,
                     new Vector2(backRect.X + backRect.Width / 2 - 140, backRect.Y + 150),
