@@ -151,13 +151,13 @@ namespace Itza
             this.p2 = new Vector2(from.X * HelperFunctions.RandomFloat(0.5f, 2f), from.Y * HelperFunctions.RandomFloat(0.5f, 1f));
             this.to = to;
 
-            if (actionType == ActionTypeEnum.Health)
+            if (actionType == ActionTypeEnum.Swap)
             {
-                this.sprite = SpriteManager.PowerUpSettings[24].Texture;
+                this.sprite = SpriteManager.PowerUpSettings[(int)ItzaData.PowerUpType.ActionSwap].Texture;
             }
             else
             {
-                this.sprite = SpriteManager.PowerUpSettings[25].Texture;
+                this.sprite = SpriteManager.PowerUpSettings[(int)ItzaData.PowerUpType.ActionShift].Texture;
             }
 
             // The origin is in texture space, so the icon is drawn about its centre at any scale.
