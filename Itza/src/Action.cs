@@ -178,7 +178,7 @@ namespace Itza
 
             // The label is placed at a fixed offset to the right of the icon and follows it along
             // the path.
-            HelperFunctions.DrawText(spriteBatch, SpriteManager.Fonts[2], this.text, new Vector2(position.X + 26, position.Y - 7), Color.White, Color.Black);
+            HelperFunctions.DrawText(spriteBatch, SpriteManager.Fonts[(int)ItzaData.FontsEnum.HelpFont], this.text, new Vector2(position.X + 26, position.Y - 7), Color.White, Color.Black);
         }
     }
 

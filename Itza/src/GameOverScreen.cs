@@ -47,7 +47,7 @@ namespace Itza
 
             IsPopup = true;
 
-            SpriteFont font = SpriteManager.Fonts[3];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.MenuFont];
 
             MenuEntry quitGameMenuEntry = new MenuEntry("Quit to Main Menu", font);
             MenuEntry restartGameMenuEntry = new MenuEntry("Restart Game", font);
@@ -66,7 +66,7 @@ namespace Itza
         public override void LoadContent()
         {
             ContentManager content = ScreenManager.Game.Content;
-            SpriteFont font = SpriteManager.Fonts[7];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont];
 
             buttonA = new Button(content, font, Buttons.A, "Select");
             buttonA.UseScreenFade = true;

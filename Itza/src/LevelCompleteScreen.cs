@@ -81,11 +81,11 @@ namespace Itza
             visible = false;
             won = false;
 
-            gameTitleFont = SpriteManager.Fonts[6];
-            comboFont = SpriteManager.Fonts[11];
-            helpFont = SpriteManager.Fonts[2];
+            gameTitleFont = SpriteManager.Fonts[(int)ItzaData.FontsEnum.GameTitleFont];
+            comboFont = SpriteManager.Fonts[(int)ItzaData.FontsEnum.ComboFont];
+            helpFont = SpriteManager.Fonts[(int)ItzaData.FontsEnum.HelpFont];
 
-            buttonA = new Sybetra.Interface.Button(SpriteManager.Content, SpriteManager.Fonts[7], Buttons.A, "Continue");
+            buttonA = new Sybetra.Interface.Button(SpriteManager.Content, SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont], Buttons.A, "Continue");
         }
         #endregion
 

@@ -56,11 +56,11 @@ namespace Itza
       this.player = player;
       this.back = SpriteManager.LevelStartBack;
       this.visible = false;
-      this.comboFont = SpriteManager.Fonts[11];
-      this.helpFont = SpriteManager.Fonts[2];
+      this.comboFont = SpriteManager.Fonts[(int)FontsEnum.ComboFont];
+      this.helpFont = SpriteManager.Fonts[(int)FontsEnum.HelpFont];
       this.buttonA = new Button(
         SpriteManager.Content,
-        SpriteManager.Fonts[7],
+        SpriteManager.Fonts[(int)FontsEnum.ButtonFont],
         Buttons.A,
         "Continue");
     }

@@ -762,7 +762,7 @@ namespace Itza
             // Level and time
             HelperFunctions.DrawText(
                 spriteBatch,
-                SpriteManager.Fonts[2],
+                SpriteManager.Fonts[(int)FontsEnum.HelpFont],
                 PowerBar.Stage,
                 new Vector2(
                     Viewport.X + PlayerText,
@@ -791,7 +791,7 @@ namespace Itza
             }
             HelperFunctions.DrawText(
                 spriteBatch,
-                SpriteManager.Fonts[2],
+                SpriteManager.Fonts[(int)FontsEnum.HelpFont],
                 FormatTimeSpan(TimeSpan.FromSeconds(Timer)),
                 new Vector2(
                     Viewport.X + PlayerText,
@@ -803,7 +803,7 @@ namespace Itza
             int score = Total + Current;
             HelperFunctions.DrawText(
                 spriteBatch,
-                SpriteManager.Fonts[2],
+                SpriteManager.Fonts[(int)FontsEnum.HelpFont],
                 score.ToString(),
                 new Vector2(
                     Viewport.X + PlayerText,
@@ -841,7 +841,7 @@ namespace Itza
             );
             HelperFunctions.DrawText(
                 spriteBatch,
-                SpriteManager.Fonts[2],
+                SpriteManager.Fonts[(int)FontsEnum.HelpFont],
                 maxSwapsText,
                 new Vector2(
                     Viewport.X + Viewport.Width - 40,
@@ -866,7 +866,7 @@ namespace Itza
             );
             HelperFunctions.DrawText(
                 spriteBatch,
-                SpriteManager.Fonts[2],
+                SpriteManager.Fonts[(int)FontsEnum.HelpFont],
                 maxShiftsText,
                 new Vector2(
                     Viewport.X + Viewport.Width - 40,
@@ -889,7 +889,7 @@ namespace Itza
             }
             HelperFunctions.DrawText(
                 spriteBatch,
-                SpriteManager.Fonts[2],
+                SpriteManager.Fonts[(int)FontsEnum.HelpFont],
                 livesText,
                 new Vector2(
                     Viewport.X + Viewport.Width - 105,

@@ -41,7 +41,7 @@ namespace Itza
         {
             this.player = player;
             this.viewport = player.Viewport;
-            font = SpriteManager.Fonts[2];
+            font = SpriteManager.Fonts[(int)FontsEnum.HelpFont];
             // Tasks are indexed by (int)TutorialTaskEnum, including Finished in SetNextTask. The
             // content list needs one entry per enum value, in enum order.
             tasks = SpriteManager.Content.Load<List<ItzaData.TutorialTask>>(@"UI\Help\tutorial");
