@@ -729,7 +729,7 @@ namespace Itza
 
             spriteBatch.Draw(SpriteManager.TopGradient, destination, color);
 
-            int PlayerText = 74;
+            int textX = 74;
             CursorManager cursors = player.Cursors;
             if (cursors != null)
             {
@@ -752,9 +752,9 @@ namespace Itza
                     {
                         spriteBatch.Draw(
                                         cursors[1].GamerPicture,
-                                        new Rectangle(Viewport.X + PlayerText, (int)position.Y + 4, 64, 64),
+                                        new Rectangle(Viewport.X + textX, (int)position.Y + 4, 64, 64),
                             color);
-                        PlayerText = 143;
+                        textX = 143;
                     }
                 }
             }
@@ -765,7 +765,7 @@ namespace Itza
                 SpriteManager.Fonts[(int)FontsEnum.HelpFont],
                 PowerBar.Stage,
                 new Vector2(
-                    Viewport.X + PlayerText,
+                    Viewport.X + textX,
                     position.Y + 2
                 ),
                 color,
@@ -794,7 +794,7 @@ namespace Itza
                 SpriteManager.Fonts[(int)FontsEnum.HelpFont],
                 FormatTimeSpan(TimeSpan.FromSeconds(Timer)),
                 new Vector2(
-                    Viewport.X + PlayerText,
+                    Viewport.X + textX,
                     position.Y + 24
                 ),
                 timerColor,
@@ -806,7 +806,7 @@ namespace Itza
                 SpriteManager.Fonts[(int)FontsEnum.HelpFont],
                 score.ToString(),
                 new Vector2(
-                    Viewport.X + PlayerText,
+                    Viewport.X + textX,
                     position.Y + 46
                 ),
                 color,
