@@ -125,8 +125,7 @@ namespace Itza
                 Size.X *= scale;
             }
 
-            Vector2 offset = Vector2.Zero;
-            offset = Settings.Offset;
+            Vector2 offset = Settings.Offset;
 
             if (Tile != null)
             {
