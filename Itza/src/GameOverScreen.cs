@@ -20,8 +20,6 @@ namespace Itza
     /// </summary>
     class GameOverScreen : MenuScreen
     {
-        #region 6. Edited New GameScreens
-
         #region Fields
 
         /// <summary>
@@ -49,7 +47,7 @@ namespace Itza
 
             IsPopup = true;
 
-            SpriteFont font = SpriteManager.Fonts[3];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.MenuFont];
 
             MenuEntry quitGameMenuEntry = new MenuEntry("Quit to Main Menu", font);
             MenuEntry restartGameMenuEntry = new MenuEntry("Restart Game", font);
@@ -68,7 +66,7 @@ namespace Itza
         public override void LoadContent()
         {
             ContentManager content = ScreenManager.Game.Content;
-            SpriteFont font = SpriteManager.Fonts[7];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont];
 
             buttonA = new Button(content, font, Buttons.A, "Select");
             buttonA.UseScreenFade = true;
@@ -166,8 +164,6 @@ namespace Itza
 
             base.Draw(gameTime);
         }
-
-        #endregion
 
         #endregion
     }

@@ -729,7 +729,7 @@ namespace Itza
 
             spriteBatch.Draw(SpriteManager.TopGradient, destination, color);
 
-            int PlayerText = 74;
+            int textX = 74;
             CursorManager cursors = player.Cursors;
             if (cursors != null)
             {
@@ -752,9 +752,9 @@ namespace Itza
                     {
                         spriteBatch.Draw(
                                         cursors[1].GamerPicture,
-                                        new Rectangle(Viewport.X + PlayerText, (int)position.Y + 4, 64, 64),
+                                        new Rectangle(Viewport.X + textX, (int)position.Y + 4, 64, 64),
                             color);
-                        PlayerText = 143;
+                        textX = 143;
                     }
                 }
             }
@@ -762,10 +762,10 @@ namespace Itza
             // Level and time
             HelperFunctions.DrawText(
                 spriteBatch,
-                SpriteManager.Fonts[2],
+                SpriteManager.Fonts[(int)FontsEnum.HelpFont],
                 PowerBar.Stage,
                 new Vector2(
-                    Viewport.X + PlayerText,
+                    Viewport.X + textX,
                     position.Y + 2
                 ),
                 color,
@@ -791,10 +791,10 @@ namespace Itza
             }
             HelperFunctions.DrawText(
                 spriteBatch,
-                SpriteManager.Fonts[2],
+                SpriteManager.Fonts[(int)FontsEnum.HelpFont],
                 FormatTimeSpan(TimeSpan.FromSeconds(Timer)),
                 new Vector2(
-                    Viewport.X + PlayerText,
+                    Viewport.X + textX,
                     position.Y + 24
                 ),
                 timerColor,
@@ -803,10 +803,10 @@ namespace Itza
             int score = Total + Current;
             HelperFunctions.DrawText(
                 spriteBatch,
-                SpriteManager.Fonts[2],
+                SpriteManager.Fonts[(int)FontsEnum.HelpFont],
                 score.ToString(),
                 new Vector2(
-                    Viewport.X + PlayerText,
+                    Viewport.X + textX,
                     position.Y + 46
                 ),
                 color,
@@ -841,7 +841,7 @@ namespace Itza
             );
             HelperFunctions.DrawText(
                 spriteBatch,
-                SpriteManager.Fonts[2],
+                SpriteManager.Fonts[(int)FontsEnum.HelpFont],
                 maxSwapsText,
                 new Vector2(
                     Viewport.X + Viewport.Width - 40,
@@ -866,7 +866,7 @@ namespace Itza
             );
             HelperFunctions.DrawText(
                 spriteBatch,
-                SpriteManager.Fonts[2],
+                SpriteManager.Fonts[(int)FontsEnum.HelpFont],
                 maxShiftsText,
                 new Vector2(
                     Viewport.X + Viewport.Width - 40,
@@ -889,7 +889,7 @@ namespace Itza
             }
             HelperFunctions.DrawText(
                 spriteBatch,
-                SpriteManager.Fonts[2],
+                SpriteManager.Fonts[(int)FontsEnum.HelpFont],
                 livesText,
                 new Vector2(
                     Viewport.X + Viewport.Width - 105,
