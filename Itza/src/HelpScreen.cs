@@ -138,7 +138,7 @@ namespace Itza
     /// </summary>
     public override void LoadContent()
     {
-      SpriteFont font = SpriteManager.Fonts[7];
+      SpriteFont font = SpriteManager.Fonts[(int)FontsEnum.ButtonFont];
 
       if (content == null)
       {
@@ -476,7 +476,7 @@ namespace Itza
       // Darkens the screens below to 4/7 of the transition alpha.
       ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 4 / 7);
 
-      SpriteFont font = SpriteManager.Fonts[2];
+      SpriteFont font = SpriteManager.Fonts[(int)FontsEnum.HelpFont];
       Color white = new Color(255, 255, 255, (int)TransitionAlpha);
       Color black = new Color(0, 0, 0, (int)white.A);
       Color yellow = new Color(255, 255, 0, (int)white.A);

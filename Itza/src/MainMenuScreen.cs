@@ -54,7 +54,7 @@ namespace Itza
         /// </summary>
         private void SetupMenu()
         {
-            SpriteFont font = SpriteManager.Fonts[3];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.MenuFont];
             // Create our menu entries.
             MenuEntry playGameMenuEntry = new MenuEntry("Play Game", font);
             twoPlayerMenuEntry = new MenuEntry("Two Players", font);
@@ -95,7 +95,7 @@ namespace Itza
             // Cache a reference to the application content manager
             content = ScreenManager.Game.Content;
 
-            SpriteFont fontButton = SpriteManager.Fonts[7];
+            SpriteFont fontButton = SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont];
             // Setup the button
             buttonA = new Button(content, fontButton, Buttons.A, "Select");
             buttonA.UseScreenFade = fadeInButtonA;
@@ -187,9 +187,9 @@ namespace Itza
                 //  (End) Get Controlling Profile 
                 #endregion
 
-                Vector2 sName = SpriteManager.Fonts[2].MeasureString(profileStruct.Main.Gamertag);
+                Vector2 sName = SpriteManager.Fonts[(int)ItzaData.FontsEnum.HelpFont].MeasureString(profileStruct.Main.Gamertag);
 
-                Vector2 sController = SpriteManager.Fonts[2].MeasureString(profileStruct.ControllerName);
+                Vector2 sController = SpriteManager.Fonts[(int)ItzaData.FontsEnum.HelpFont].MeasureString(profileStruct.ControllerName);
                 Vector2 sAwards = Vector2.Zero;
                 // Panel height is two name heights, the controller line, the awards line (zero
                 // here) and the picture, plus 4 pixels. For example, with 20-pixel text and a
@@ -468,14 +468,14 @@ namespace Itza
             if (profileStruct.Main != null)
             {
                 HelperFunctions.DrawText(spriteBatch,
-                     SpriteManager.Fonts[2],
+                     SpriteManager.Fonts[(int)ItzaData.FontsEnum.HelpFont],
                     profileStruct.Main.Gamertag,
                     profileStruct.NamePosition,
                     c,
                     cD);
 
                 HelperFunctions.DrawText(spriteBatch,
-                    SpriteManager.Fonts[2],
+                    SpriteManager.Fonts[(int)ItzaData.FontsEnum.HelpFont],
                     profileStruct.ControllerName,
                     profileStruct.ControllerPosition,
                     c,

@@ -45,7 +45,7 @@ namespace Itza
 
             IsPopup = true;
 
-            SpriteFont font = SpriteManager.Fonts[3];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.MenuFont];
 
             // Create our menu entries.
             MenuEntry resumeGameMenuEntry = new MenuEntry("Resume", font);
@@ -79,7 +79,7 @@ namespace Itza
         {
             Microsoft.Xna.Framework.Content.ContentManager content = ScreenManager.Game.Content;
 
-            SpriteFont font = SpriteManager.Fonts[7];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont];
 
             buttonA = new Button(content, font,
                 Buttons.A, "Select");

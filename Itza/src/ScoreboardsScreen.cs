@@ -65,7 +65,7 @@ namespace Itza
         public override void LoadContent()
         {
             ContentManager content = ScreenManager.Game.Content;
-            SpriteFont font = SpriteManager.Fonts[7];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont];
 
             // Background
             back = content.Load<Texture2D>("UI\\scoreboards");
@@ -347,7 +347,7 @@ namespace Itza
 
             // Get drawing tools
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            SpriteFont font = SpriteManager.Fonts[2];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.HelpFont];
 
             // Alpha for fading in/out
             Color white = new Color(255, 255, 255, (int)TransitionAlpha);
