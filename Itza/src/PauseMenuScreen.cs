@@ -101,13 +101,13 @@ namespace Itza
         {
             if (playerIndexes.Contains(e.PlayerIndex))
                 ScreenManager.AddScreen(new OptionsScreen(true, true), 
-                    (PlayerIndex)e.PlayerIndex);
+                    e.PlayerIndex);
         }
 
         void HelpMenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
             if (playerIndexes.Contains(e.PlayerIndex))
-                ScreenManager.AddScreen(new HelpScreen(true, true, false, 0, null, null), (PlayerIndex)e.PlayerIndex);
+                ScreenManager.AddScreen(new HelpScreen(true, true, false, 0, null, null), e.PlayerIndex);
         }
 
         void ConcedeMenuEntrySelected(object sender, PlayerIndexEventArgs e)
@@ -145,7 +145,7 @@ namespace Itza
                 // The pause menu exits before the confirmation is added, so cancelling the box
                 // returns straight to the game.
                 ExitScreen();
-                ScreenManager.AddScreen(confirmQuitMessageBox, (PlayerIndex)e.PlayerIndex);
+                ScreenManager.AddScreen(confirmQuitMessageBox, e.PlayerIndex);
             }
         }
 
