@@ -110,11 +110,10 @@ namespace Itza
             GetControllingPlayer();
 
             // Save any pending settings
-            SavedGameSettings newSettings = SavedGame.Settings;
             // Writes the settings currently in memory to the controlling player's container each
             // time the menu loads. If no device or profile is available, Save returns without
             // writing.
-            SavedGame.Save(ScreenManager, newSettings);
+            SavedGame.Save(ScreenManager, SavedGame.Settings);
 
             base.LoadContent();
         }
@@ -208,13 +207,13 @@ namespace Itza
                 if (buttonBack.Size.X > panelWidth)
                     panelWidth = buttonBack.Size.X;
 
-                Rectangle rCtrl = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
+                Rectangle safeArea = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
 
                 // The panel is anchored 10 pixels in from the left of the title-safe area and 30
                 // pixels above its bottom, so it grows upward as its height increases.
                 Rectangle panel = new Rectangle(
-                    (int)(rCtrl.X + 10),
-                    (int)(rCtrl.Bottom - 30 - panelHeight),
+                    safeArea.X + 10,
+                    (int)(safeArea.Bottom - 30 - panelHeight),
                     (int)panelWidth,
                     (int)panelHeight);
 
@@ -459,37 +458,37 @@ namespace Itza
 
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            Color c = new Color(255, 255, 255, (int)TransitionAlpha);
-            Color cD = new Color(0, 0, 0, (int)TransitionAlpha);
+            Color drawColor = new Color(255, 255, 255, (int)TransitionAlpha);
+            Color shadowColor = new Color(0, 0, 0, (int)TransitionAlpha);
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
-            Rectangle rCtrl = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
+            Rectangle safeArea = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
             if (profileStruct.Main != null)
             {
                 HelperFunctions.DrawText(spriteBatch,
                      SpriteManager.Fonts[(int)ItzaData.FontsEnum.HelpFont],
                     profileStruct.Main.Gamertag,
                     profileStruct.NamePosition,
-                    c,
-                    cD);
+                    drawColor,
+                    shadowColor);
 
                 HelperFunctions.DrawText(spriteBatch,
                     SpriteManager.Fonts[(int)ItzaData.FontsEnum.HelpFont],
                     profileStruct.ControllerName,
                     profileStruct.ControllerPosition,
-                    c,
-                    cD);
+                    drawColor,
+                    shadowColor);
 
-                spriteBatch.Draw(profileStruct.Picture, profileStruct.PicPosition, c);
+                spriteBatch.Draw(profileStruct.Picture, profileStruct.PicPosition, drawColor);
 
                 buttonBack.Draw(spriteBatch, TransitionAlpha);
             }
 
             // Draw the text
             buttonA.Position = new Vector2(
-                (rCtrl.Right) - buttonA.Size.X,
-                (rCtrl.Bottom) - (buttonA.Size.Y * 3));
+                (safeArea.Right) - buttonA.Size.X,
+                (safeArea.Bottom) - (buttonA.Size.Y * 3));
 
             buttonA.Draw(spriteBatch, TransitionAlpha);
             // The buy hint is drawn only in trial mode, stacked 5 pixels above the A hint, and the
@@ -497,7 +496,7 @@ namespace Itza
             if (Guide.IsTrialMode)
             {
                 buttonX.Position = new Vector2(
-                    (rCtrl.Right) - buttonX.Size.X,
+                    (safeArea.Right) - buttonX.Size.X,
                     buttonA.Position.Y - buttonA.Size.Y - 5);
                 buttonX.Draw(spriteBatch, TransitionAlpha);
             }
