@@ -328,10 +328,9 @@ namespace Itza
             // The backdrop reaches 51 px above the centred box and 52 px below it, which leaves
             // room for the button tray.
             Rectangle backRect = new Rectangle((int)position.X + 1, ((int)position.Y) - 51, back.Width + 1, back.Height + 103);
-            float fieldX = position.X + (back.Width - label.Width) / 2;
-            // Despite its name this is the X of the value column: the label's right edge minus the
-            // field width minus 20. It is derived from fieldX.
-            float labelY = fieldX + label.Width - field.Width - 20;
+            float labelX = position.X + (back.Width - label.Width) / 2;
+            // The X of the value column: the label's right edge minus the field width minus 20.
+            float valueX = labelX + label.Width - field.Width - 20;
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
@@ -350,8 +349,8 @@ namespace Itza
 
                 if (i == curSel)
                 {
-                    spriteBatch.Draw(field, new Vector2(labelY, position.Y + 103 + (40 * i)), drawColor);
-                    spriteBatch.Draw(arrows, new Vector2(labelY, position.Y + 103 + (40 * i)), drawColor);
+                    spriteBatch.Draw(field, new Vector2(valueX, position.Y + 103 + (40 * i)), drawColor);
+                    spriteBatch.Draw(arrows, new Vector2(valueX, position.Y + 103 + (40 * i)), drawColor);
                 }
             }
 
@@ -359,37 +358,37 @@ namespace Itza
             // DifficultyLevel in declaration order.
             string text = difficultyText[(byte)settings.Difficulty];
             Vector2 stringSize = ScreenManager.Font.MeasureString(text);
-            Vector2 stringPos = new Vector2(labelY + (field.Width - stringSize.X) / 2, position.Y + 110 + (0));
+            Vector2 stringPos = new Vector2(valueX + (field.Width - stringSize.X) / 2, position.Y + 110 + (0));
             HelperFunctions.DrawText(spriteBatch, ScreenManager.Font, text, stringPos, drawColor, shadowColor);
 
             text = settings.SinglePlayerRainMode ? "On" : "Off";
             stringSize = ScreenManager.Font.MeasureString(text);
-            stringPos = new Vector2(labelY + (field.Width - stringSize.X) / 2, position.Y + 110 + (40));
+            stringPos = new Vector2(valueX + (field.Width - stringSize.X) / 2, position.Y + 110 + (40));
             HelperFunctions.DrawText(spriteBatch, ScreenManager.Font, text, stringPos, drawColor, shadowColor);
 
             text = settings.ComboMode ? "On" : "Off";
             stringSize = ScreenManager.Font.MeasureString(text);
-            stringPos = new Vector2(labelY + (field.Width - stringSize.X) / 2, position.Y + 110 + (80));
+            stringPos = new Vector2(valueX + (field.Width - stringSize.X) / 2, position.Y + 110 + (80));
             HelperFunctions.DrawText(spriteBatch, ScreenManager.Font, text, stringPos, drawColor, shadowColor);
 
-            spriteBatch.Draw(volume, new Vector2(labelY + 50, position.Y + 96 + (135)), drawColor);
-            // The slider X moves linearly with volume: 0 puts it at labelY + 48, and 1 adds the
+            spriteBatch.Draw(volume, new Vector2(valueX + 50, position.Y + 96 + (135)), drawColor);
+            // The slider X moves linearly with volume: 0 puts it at valueX + 48, and 1 adds the
             // full width of the volume bar. It is centred on that point through its origin.
-            float offset = labelY + 48 + (volume.Width * settings.EffectsVolume);
+            float offset = valueX + 48 + (volume.Width * settings.EffectsVolume);
             spriteBatch.Draw(slider, new Vector2(offset, position.Y + 110 + (135)), null, drawColor, 0.0f, new Vector2(slider.Width / 2, slider.Height / 2), 1.0f, SpriteEffects.None, 0.0f);
 
-            spriteBatch.Draw(volume, new Vector2(labelY + 50, position.Y + 90 + (180)), drawColor);
-            offset = labelY + 48 + (volume.Width * settings.MusicVolume);
+            spriteBatch.Draw(volume, new Vector2(valueX + 50, position.Y + 90 + (180)), drawColor);
+            offset = valueX + 48 + (volume.Width * settings.MusicVolume);
             spriteBatch.Draw(slider, new Vector2(offset, position.Y + 104 + (180)), null, drawColor, 0.0f, new Vector2(slider.Width / 2, slider.Height / 2), 1.0f, SpriteEffects.None, 0.0f);
 
             text = settings.Vibrations ? "On" : "Off";
             stringSize = ScreenManager.Font.MeasureString(text);
-            stringPos = new Vector2(labelY + (field.Width - stringSize.X) / 2, position.Y + 110 + (200));
+            stringPos = new Vector2(valueX + (field.Width - stringSize.X) / 2, position.Y + 110 + (200));
             HelperFunctions.DrawText(spriteBatch, ScreenManager.Font, text, stringPos, drawColor, shadowColor);
 
             text = tileText[(byte)settings.TileType];
             stringSize = ScreenManager.Font.MeasureString(text);
-            stringPos = new Vector2(labelY + (field.Width - stringSize.X) / 2, position.Y + 110 + (240));
+            stringPos = new Vector2(valueX + (field.Width - stringSize.X) / 2, position.Y + 110 + (240));
             HelperFunctions.DrawText(spriteBatch, ScreenManager.Font, text, stringPos, drawColor, shadowColor);
 
             Rectangle buttonTray = new Rectangle(backRect.X + 11, backRect.Y + backRect.Height - 52, backRect.Width - 21, 40);
