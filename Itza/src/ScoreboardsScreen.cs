@@ -435,7 +435,7 @@ namespace Itza
 
 									// Draw shader to indicate area
 									spriteBatch.Draw(field, new Rectangle((int)xy.X + 20, (int)xy.Y + 172 + (curEntry * 30),
-										back.Width - 40, field.Height - MAX_PAGE_SIZE), white);
+										back.Width - 40, field.Height - 10), white);
 								}
 								else
 									curColor = white;
@@ -484,12 +484,12 @@ namespace Itza
                 }
 
                 // Scoreboard controls
-                Rectangle popup = new Rectangle((int)(xy.X + 14.0f), (int)(xy.Y + back.Height - 48.0f),
+                Rectangle buttonStrip = new Rectangle((int)(xy.X + 14.0f), (int)(xy.Y + back.Height - 48.0f),
                     back.Width - 25, 40);
-                spriteBatch.Draw(SpriteManager.BottomGradient, popup, white);
+                spriteBatch.Draw(SpriteManager.BottomGradient, buttonStrip, white);
                 // Back
                 buttonB.Position = new Vector2(xy.X + back.Width - buttonB.Size.X - 25.0f,
-                    popup.Y + 12);
+                    buttonStrip.Y + 12);
                 buttonB.Draw(spriteBatch, TransitionAlpha);
                 {
                     // Page counter shows only when entries exist; values are 1-based, so maxPages
