@@ -30,8 +30,8 @@ namespace Itza
         /// <summary>
         /// Screen positions for the two avatars, mirrored along the x axis.
         /// </summary>
-        Vector2 vector1 = new Vector2(1.011f, 0.579f);
-        Vector2 vector2 = new Vector2(-1.011f, 0.579f);
+        Vector2 avatarPosition1 = new Vector2(1.011f, 0.579f);
+        Vector2 avatarPosition2 = new Vector2(-1.011f, 0.579f);
 
         string startText = "Press start to join";
         string readyText = "Ready!";
@@ -75,9 +75,9 @@ namespace Itza
             // no profiles yet
             profile1 = profile2 = null;
 
-            avatar1 = new Avatar(this, vector1);
+            avatar1 = new Avatar(this, avatarPosition1);
             avatar1.Hide();
-            avatar2 = new Avatar(this, vector2);
+            avatar2 = new Avatar(this, avatarPosition2);
             avatar2.Hide();
 
             ready1 = ready2 = false;
@@ -155,7 +155,7 @@ namespace Itza
                     if (profile1.Avatar == null)
                         profile1.Avatar = new Avatar(this, Vector2.Zero);
 
-                    profile1.Avatar.Position = vector1;
+                    profile1.Avatar.Position = avatarPosition1;
                     profile1.Avatar.Animation = Avatar.AnimationType.Run;
                     // The handler hooks onto the profile's avatar, so each finished animation
                     // switches that player from Run to Celebrate.
@@ -168,7 +168,7 @@ namespace Itza
                     if (profile2.Avatar == null)
                         profile2.Avatar = new Avatar(this, Vector2.Zero);
 
-                    profile2.Avatar.Position = vector2;
+                    profile2.Avatar.Position = avatarPosition2;
                     profile2.Avatar.Animation = Avatar.AnimationType.Run;
                     profile.Avatar.AvatarAnimationFinished += AvatarAnimationFinished2;
                 }
@@ -263,7 +263,7 @@ namespace Itza
                                 // field shares when both refer to the same profile; the new avatar
                                 // gets the finished handler again so it also moves on to
                                 // Celebrate.
-                                ScreenManager.Profiles[position].Avatar = new Avatar(this, vector1);
+                                ScreenManager.Profiles[position].Avatar = new Avatar(this, avatarPosition1);
                                 ScreenManager.Profiles[position].Avatar.AvatarAnimationFinished += AvatarAnimationFinished1;
                             }
                         }
@@ -280,7 +280,7 @@ namespace Itza
                             position = ScreenManager.GetPlayerPosition(profile);
                             if (position > -1)
                             {
-                                ScreenManager.Profiles[position].Avatar = new Avatar(this, vector2);
+                                ScreenManager.Profiles[position].Avatar = new Avatar(this, avatarPosition2);
                                 ScreenManager.Profiles[position].Avatar.AvatarAnimationFinished += AvatarAnimationFinished2;
                             }
                         }
@@ -326,12 +326,12 @@ namespace Itza
                     profile1 = ScreenManager.GetProfile(e.Gamer.PlayerIndex);
                     // The refreshed profile keeps its slot's spot on screen: left for slot 1,
                     // right for slot 2.
-                    profile1.Avatar.Position = vector1;
+                    profile1.Avatar.Position = avatarPosition1;
                 }
                 if (profile2 != null && profile2.PlayerIndex.Equals(p.PlayerIndex))
                 {
                     profile2 = ScreenManager.GetProfile(e.Gamer.PlayerIndex);
-                    profile2.Avatar.Position = vector2;
+                    profile2.Avatar.Position = avatarPosition2;
                 }
             }
         }
@@ -417,7 +417,7 @@ namespace Itza
             Color shadowColor = new Color(0, 0, 0, (int)TransitionAlpha);
 
             // Squaring makes the swing steeper: transPos 0.75 gives alpha 143 and 1.0 gives 255.
-            Color flashColor = new Color(255, 255, 255, (int)(255 * Math.Pow((double)transPos, 2)));
+            Color flashColor = new Color(255, 255, 255, (int)(255 * Math.Pow(transPos, 2)));
             Color flashShadowColor = new Color(0, 0, 0, (int)flashColor.A);
 
             SpriteBatch sB = ScreenManager.SpriteBatch;
@@ -435,9 +435,9 @@ namespace Itza
             if (borders.Arrived)
             {
                 string vs = "vs";
-                Vector2 vsSize = ScreenManager.Font.MeasureString(vs) * 1.5f;
+                Vector2 textSize = ScreenManager.Font.MeasureString(vs) * 1.5f;
                 HelperFunctions.DrawText(sB, ScreenManager.Font, vs,
-                    new Vector2(safe.X + (safe.Width - vsSize.X) / 2, safe.Y + (safe.Height - vsSize.Y - 100) / 2),
+                    new Vector2(safe.X + (safe.Width - textSize.X) / 2, safe.Y + (safe.Height - textSize.Y - 100) / 2),
                     color, shadowColor, 1.5f);
 
                 Vector2 pos;
@@ -451,43 +451,43 @@ namespace Itza
 
                 if (profile1 != null)
                 {
-                    vsSize = ScreenManager.Font.MeasureString(profile1.Gamertag);
+                    textSize = ScreenManager.Font.MeasureString(profile1.Gamertag);
                     // Centres the text within a 300-pixel-wide column that starts at the slot's x
                     // offset.
-                    pos = new Vector2(x1 + ((areaWidth - vsSize.X) / 2), y1);
+                    pos = new Vector2(x1 + ((areaWidth - textSize.X) / 2), y1);
                     HelperFunctions.DrawText(sB, ScreenManager.Font, profile1.Gamertag, pos, color, shadowColor);
 
                     if (ready1)
                     {
-                        vsSize = ScreenManager.Font.MeasureString(readyText) * 1.25f;
-                        pos = new Vector2(x1 + ((areaWidth - vsSize.X) / 2), y2);
+                        textSize = ScreenManager.Font.MeasureString(readyText) * 1.25f;
+                        pos = new Vector2(x1 + ((areaWidth - textSize.X) / 2), y2);
                         HelperFunctions.DrawText(sB, ScreenManager.Font, readyText, pos, flashColor, flashShadowColor, 1.25f);
                     }
                 }
                 else
                 {
-                    vsSize = ScreenManager.Font.MeasureString(startText);
-                    pos = new Vector2(x1 + ((areaWidth - vsSize.X) / 2), y1);
+                    textSize = ScreenManager.Font.MeasureString(startText);
+                    pos = new Vector2(x1 + ((areaWidth - textSize.X) / 2), y1);
                     HelperFunctions.DrawText(sB, ScreenManager.Font, startText, pos, flashColor, flashShadowColor, 0.9f);
                 }
 
                 if (profile2 != null)
                 {
-                    vsSize = ScreenManager.Font.MeasureString(profile2.Gamertag);
-                    pos = new Vector2(x2 + ((areaWidth - vsSize.X) / 2), y1);
+                    textSize = ScreenManager.Font.MeasureString(profile2.Gamertag);
+                    pos = new Vector2(x2 + ((areaWidth - textSize.X) / 2), y1);
                     HelperFunctions.DrawText(sB, ScreenManager.Font, profile2.Gamertag, pos, color, shadowColor);
 
                     if (ready2)
                     {
-                        vsSize = ScreenManager.Font.MeasureString(readyText) * 1.25f;
-                        pos = new Vector2(x2 + ((areaWidth - vsSize.X) / 2), y2);
+                        textSize = ScreenManager.Font.MeasureString(readyText) * 1.25f;
+                        pos = new Vector2(x2 + ((areaWidth - textSize.X) / 2), y2);
                         HelperFunctions.DrawText(sB, ScreenManager.Font, readyText, pos, flashColor, flashShadowColor, 1.25f);
                     }
                 }
                 else
                 {
-                    vsSize = ScreenManager.Font.MeasureString(startText);
-                    pos = new Vector2(x2 + ((areaWidth - vsSize.X) / 2), y1);
+                    textSize = ScreenManager.Font.MeasureString(startText);
+                    pos = new Vector2(x2 + ((areaWidth - textSize.X) / 2), y1);
                     HelperFunctions.DrawText(sB, ScreenManager.Font, startText, pos, flashColor, flashShadowColor, 0.9f);
                 }
 
