@@ -200,7 +200,7 @@ namespace Itza
 
       // One demo power-up per PowerUpType value 0..23, indexed the same way Draw reads
       // powerUps[Current] and powerUps[Current + 12].
-      for (byte i = 0; i < 24; i++)
+      for (byte i = 0; i < SpriteManager.MAX_POWERUPS; i++)
       {
         powerUps.Add(new PowerUp("", (PowerUpType)i));
       }
