@@ -54,7 +54,7 @@ namespace Itza
         /// </summary>
         private void SetupMenu()
         {
-            SpriteFont font = SpriteManager.Fonts[3];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.MenuFont];
             // Create our menu entries.
             MenuEntry playGameMenuEntry = new MenuEntry("Play Game", font);
             twoPlayerMenuEntry = new MenuEntry("Two Players", font);
@@ -95,7 +95,7 @@ namespace Itza
             // Cache a reference to the application content manager
             content = ScreenManager.Game.Content;
 
-            SpriteFont fontButton = SpriteManager.Fonts[7];
+            SpriteFont fontButton = SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont];
             // Setup the button
             buttonA = new Button(content, fontButton, Buttons.A, "Select");
             buttonA.UseScreenFade = fadeInButtonA;
@@ -110,11 +110,10 @@ namespace Itza
             GetControllingPlayer();
 
             // Save any pending settings
-            SavedGameSettings newSettings = SavedGame.Settings;
             // Writes the settings currently in memory to the controlling player's container each
             // time the menu loads. If no device or profile is available, Save returns without
             // writing.
-            SavedGame.Save(ScreenManager, newSettings);
+            SavedGame.Save(ScreenManager, SavedGame.Settings);
 
             base.LoadContent();
         }
@@ -187,9 +186,9 @@ namespace Itza
                 //  (End) Get Controlling Profile 
                 #endregion
 
-                Vector2 sName = SpriteManager.Fonts[2].MeasureString(profileStruct.Main.Gamertag);
+                Vector2 sName = SpriteManager.Fonts[(int)ItzaData.FontsEnum.HelpFont].MeasureString(profileStruct.Main.Gamertag);
 
-                Vector2 sController = SpriteManager.Fonts[2].MeasureString(profileStruct.ControllerName);
+                Vector2 sController = SpriteManager.Fonts[(int)ItzaData.FontsEnum.HelpFont].MeasureString(profileStruct.ControllerName);
                 Vector2 sAwards = Vector2.Zero;
                 // Panel height is two name heights, the controller line, the awards line (zero
                 // here) and the picture, plus 4 pixels. For example, with 20-pixel text and a
@@ -208,13 +207,13 @@ namespace Itza
                 if (buttonBack.Size.X > panelWidth)
                     panelWidth = buttonBack.Size.X;
 
-                Rectangle rCtrl = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
+                Rectangle safeArea = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
 
                 // The panel is anchored 10 pixels in from the left of the title-safe area and 30
                 // pixels above its bottom, so it grows upward as its height increases.
                 Rectangle panel = new Rectangle(
-                    (int)(rCtrl.X + 10),
-                    (int)(rCtrl.Bottom - 30 - panelHeight),
+                    safeArea.X + 10,
+                    (int)(safeArea.Bottom - 30 - panelHeight),
                     (int)panelWidth,
                     (int)panelHeight);
 
@@ -459,37 +458,37 @@ namespace Itza
 
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            Color c = new Color(255, 255, 255, (int)TransitionAlpha);
-            Color cD = new Color(0, 0, 0, (int)TransitionAlpha);
+            Color drawColor = new Color(255, 255, 255, (int)TransitionAlpha);
+            Color shadowColor = new Color(0, 0, 0, (int)TransitionAlpha);
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
-            Rectangle rCtrl = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
+            Rectangle safeArea = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
             if (profileStruct.Main != null)
             {
                 HelperFunctions.DrawText(spriteBatch,
-                     SpriteManager.Fonts[2],
+                     SpriteManager.Fonts[(int)ItzaData.FontsEnum.HelpFont],
                     profileStruct.Main.Gamertag,
                     profileStruct.NamePosition,
-                    c,
-                    cD);
+                    drawColor,
+                    shadowColor);
 
                 HelperFunctions.DrawText(spriteBatch,
-                    SpriteManager.Fonts[2],
+                    SpriteManager.Fonts[(int)ItzaData.FontsEnum.HelpFont],
                     profileStruct.ControllerName,
                     profileStruct.ControllerPosition,
-                    c,
-                    cD);
+                    drawColor,
+                    shadowColor);
 
-                spriteBatch.Draw(profileStruct.Picture, profileStruct.PicPosition, c);
+                spriteBatch.Draw(profileStruct.Picture, profileStruct.PicPosition, drawColor);
 
                 buttonBack.Draw(spriteBatch, TransitionAlpha);
             }
 
             // Draw the text
             buttonA.Position = new Vector2(
-                (rCtrl.Right) - buttonA.Size.X,
-                (rCtrl.Bottom) - (buttonA.Size.Y * 3));
+                (safeArea.Right) - buttonA.Size.X,
+                (safeArea.Bottom) - (buttonA.Size.Y * 3));
 
             buttonA.Draw(spriteBatch, TransitionAlpha);
             // The buy hint is drawn only in trial mode, stacked 5 pixels above the A hint, and the
@@ -497,7 +496,7 @@ namespace Itza
             if (Guide.IsTrialMode)
             {
                 buttonX.Position = new Vector2(
-                    (rCtrl.Right) - buttonX.Size.X,
+                    (safeArea.Right) - buttonX.Size.X,
                     buttonA.Position.Y - buttonA.Size.Y - 5);
                 buttonX.Draw(spriteBatch, TransitionAlpha);
             }
