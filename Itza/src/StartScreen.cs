@@ -101,7 +101,7 @@ namespace Itza
                         // Only prompt when the guide is closed; with the guide open, go straight
                         // to the main menu.
                         ScreenManager.Device.PlayerToPrompt = 
-                            (PlayerIndex)playerIndex;
+                            playerIndex;
                         ScreenManager.Device.PromptForDevice();
                     }
                     // Load main menu
@@ -160,21 +160,21 @@ namespace Itza
                 (viewportSize.Y - pressStartSize.Y) / 2);
 
             // Alpha for fading in/out
-            Color gold = new Color(255, 255, 255,
+            Color color = new Color(255, 255, 255,
                 (int)(255 * Math.Pow(transPos, 2)));
             // Shadow shares the pulsing alpha so both fade together; squaring transPos gives alpha
             // from about 143 (0.75²·255) to 255.
-            Color shadow = new Color(0, 0, 0, (int)gold.A);
+            Color shadow = new Color(0, 0, 0, (int)color.A);
 
             // Draw tagline
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             HelperFunctions.DrawText(spriteBatch, textFont,
                                      pressStart, pressStartPosition,
-                                     gold, shadow);
+                                     color, shadow);
             // The 88-pixel offset places the button in the space gap of the prompt for this font.
             buttonStart.Position = new Vector2(pressStartPosition.X + 88,
                 pressStartPosition.Y);
-            buttonStart.Draw(spriteBatch, gold, shadow, TransitionAlpha);
+            buttonStart.Draw(spriteBatch, color, shadow, TransitionAlpha);
 
             // Display gamertag if loading
             if (gamerTag != "")
@@ -188,7 +188,7 @@ namespace Itza
 
                 HelperFunctions.DrawText(spriteBatch, textFont,
                                          pressStart, pressStartPosition,
-                                         gold, shadow);
+                                         color, shadow);
             }
             spriteBatch.End();
 
