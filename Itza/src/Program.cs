@@ -23,9 +23,9 @@ namespace Itza
             }
             catch (Exception e)
             {
-                using (ExceptionTrap itza = new ExceptionTrap(e))
+                using (ExceptionTrap trap = new ExceptionTrap(e))
                 {
-                    itza.Run();
+                    trap.Run();
                 }
             }
         }
