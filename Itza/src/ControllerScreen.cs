@@ -16,8 +16,6 @@ namespace Itza
     /// </summary>
     class ControllerScreen : InfoScreen
     {
-        #region 16. Edited InfoScreen
-
         #region Fields
 
         private Button buttonB;
@@ -189,8 +187,6 @@ namespace Itza
 
             base.Draw(gameTime);
         }
-
-        #endregion
 
         #endregion
     }
