@@ -57,19 +57,19 @@ namespace Itza
                 }
             }
 
-            public void Draw(SpriteBatch spriteBatch, Color color2, int position, float scrollY, out Vector2 scrollPosition)
+            public void Draw(SpriteBatch spriteBatch, Color shadowColor, int position, float scrollY, out Vector2 scrollPosition)
             {
                 // Lines are spaced at a fixed 26 pixels whatever their height, so tall images may
                 // overlap the lines below.
                 Vector2 pos = new Vector2((viewport.Width - Size.X) / 2, scrollY + 26 * position);
-                Color col = new Color(color.R, color.G, color.B, color2.A);
+                Color col = new Color(color.R, color.G, color.B, shadowColor.A);
 
                 // Lines that are off-screen are skipped, but their position is still reported so
                 // the caller can detect the end of the scroll.
                 if (pos.Y >= -Size.Y && pos.Y <= viewport.Height + Size.Y)
                 {
                     if (Texture == null)
-                        HelperFunctions.DrawText(spriteBatch, font, Text, pos, col, color2);
+                        HelperFunctions.DrawText(spriteBatch, font, Text, pos, col, shadowColor);
                     else
                         spriteBatch.Draw(Texture, pos, col);
                 }
@@ -185,9 +185,7 @@ namespace Itza
             if (credits == null)
             {
                 credits = new List<TextLine>();
-                List<string> temp = content.Load<List<string>>("UI\\\\Help\\\\credits");
-
-                foreach (string text in temp)
+                foreach (string text in content.Load<List<string>>("UI\\\\Help\\\\credits"))
                     credits.Add(new TextLine(newViewport, font, text));
             }
 
@@ -325,9 +323,7 @@ namespace Itza
                 // fewer than seven lines would index below zero.
                 for (int i = credits.Count - 7; i < credits.Count; i++)
                 {
-                    TextLine text = credits[i];
-
-                    text.Draw(spriteBatch, textColor, i, scrollY, out scrollPos);
+                    credits[i].Draw(spriteBatch, textColor, i, scrollY, out scrollPos);
                 }
             }
 
