@@ -181,8 +181,7 @@ namespace Itza
             {
                 for (int i = 0; i < infoEntries.Count; i++)
                 {
-                    InfoEntry infoEntry = infoEntries[i];
-                    infoEntry.Draw(this, infoPosition, gameTime);
+                    infoEntries[i].Draw(this, infoPosition, gameTime);
                 }
             }
             if (menuEntries != null)
@@ -205,7 +204,7 @@ namespace Itza
             Vector2 size = font.MeasureString(menuTitle);
             // The title is centred horizontally in the safe area, 25 pixels from its top. During
             // transitions it moves up by as much as 100 pixels.
-            Vector2 titlePosition = new Vector2(viewport.X + (viewport.Width - size.X) / 2, viewport.Y + (float)25);
+            Vector2 titlePosition = new Vector2(viewport.X + (viewport.Width - size.X) / 2, viewport.Y + 25);
             Color titleColor = new Color(255, 255, 0, (int)TransitionAlpha);
             // The shadow takes the title's alpha, so both fade together.
             Color titleShadowColor = new Color(0, 0, 0, (int)titleColor.A);
