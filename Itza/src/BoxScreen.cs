@@ -50,7 +50,7 @@ namespace Itza
         public override void LoadContent()
         {
             ContentManager content = ScreenManager.Game.Content;
-            SpriteFont buttonFont = SpriteManager.Fonts[7];
+            SpriteFont buttonFont = SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont];
 
             back = content.Load<Texture2D>("UI\\Help\\helpbox");
 

@@ -60,7 +60,7 @@ namespace Itza
         public override void LoadContent()
         {
             ContentManager content = ScreenManager.Game.Content;
-            SpriteFont font = SpriteManager.Fonts[7];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont];
 
             // Textures are loaded only once, so a second LoadContent on the same instance reuses
             // the ones already held.

@@ -139,9 +139,9 @@ namespace Itza
 
         public override void LoadContent()
         {
-            SpriteFont buttonFont = SpriteManager.Fonts[7];
+            SpriteFont buttonFont = SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont];
 
-            font = SpriteManager.Fonts[9];
+            font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.CreditsFont];
 
             // Create a new content manager to load content.
             if (content == null)

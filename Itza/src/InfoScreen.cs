@@ -151,7 +151,7 @@ namespace Itza
         public override void Draw(GameTime gameTime)
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            SpriteFont font = SpriteManager.Fonts[8];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.InfoTitleFont];
 
             // TitleSafeArea keeps the layout inside the region a television is sure to show.
             Rectangle viewport = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;

@@ -91,10 +91,10 @@ namespace Itza
         public override void LoadContent()
         {
             ContentManager content = SpriteManager.Content;
-            // Font slots 7 and 5 are indexes into the shared font table and must exist before this
+            // The button and text fonts come from the shared font table and must exist before this
             // screen loads.
-            buttonFont = SpriteManager.Fonts[7];
-            font = SpriteManager.Fonts[5];
+            buttonFont = SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont];
+            font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.TextFont];
 
             // Buttons passed to the constructor are kept as given; defaults are built only for a
             // null argument, and this happens here rather than in the constructor because it needs

@@ -32,7 +32,7 @@ namespace Itza
         #region Initialization
 
         public SelectLevelScreen(PlayerIndex? player1, PlayerIndex? player2)
-            : base("Select Level", "Play", true, true, 11, Color.Yellow)
+            : base("Select Level", "Play", true, true, (int)FontsEnum.ComboFont, Color.Yellow)
         {
             this.player1 = player1;
             this.player2 = player2;

@@ -45,8 +45,8 @@ namespace Itza
         {
             SpriteManager.LoadContent(ScreenManager, ScreenManager.Game.Content);
 
-            SpriteFont font = SpriteManager.Fonts[7];
-            textFont = SpriteManager.Fonts[4];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont];
+            textFont = SpriteManager.Fonts[(int)ItzaData.FontsEnum.MenuTitleFont];
 
             // Create button for start
             buttonStart = new Button(ScreenManager.Game.Content, font, Buttons.Start, "")

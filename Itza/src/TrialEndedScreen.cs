@@ -30,7 +30,7 @@ namespace Itza
         /// The flags choose whether the A and B prompts fade with the screen transition.
         /// </summary>
         public TrialEndedScreen(bool fadeInButtonA, bool fadeInButtonB, bool fromGame)
-            : base("Trial Ended", "Buy Now", fadeInButtonA, fadeInButtonB, 5, Color.White)
+            : base("Trial Ended", "Buy Now", fadeInButtonA, fadeInButtonB, (int)ItzaData.FontsEnum.TextFont, Color.White)
         {
             this.fromGame = fromGame;
 

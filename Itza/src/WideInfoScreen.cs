@@ -84,9 +84,9 @@ namespace Itza
         public override void Draw(GameTime gameTime)
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            // Index 8 is the Chimichanga font, from the order of the adds in
+            // InfoTitleFont is the Chimichanga font, from the order of the adds in
             // SpriteManager.LoadContent, which must have run before the first Draw.
-            SpriteFont font = SpriteManager.Fonts[8];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.InfoTitleFont];
             Rectangle titleSafeArea = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
             // Squaring the transition position eases the slide, so the title moves slowly near its
             // resting place and faster as it leaves.
