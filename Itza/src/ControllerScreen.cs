@@ -16,8 +16,6 @@ namespace Itza
     /// </summary>
     class ControllerScreen : InfoScreen
     {
-        #region 16. Edited InfoScreen
-
         #region Fields
 
         private Button buttonB;
@@ -62,7 +60,7 @@ namespace Itza
         public override void LoadContent()
         {
             ContentManager content = ScreenManager.Game.Content;
-            SpriteFont font = SpriteManager.Fonts[7];
+            SpriteFont font = SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont];
 
             // Textures are loaded only once, so a second LoadContent on the same instance reuses
             // the ones already held.
@@ -189,8 +187,6 @@ namespace Itza
 
             base.Draw(gameTime);
         }
-
-        #endregion
 
         #endregion
     }
