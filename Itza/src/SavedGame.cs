@@ -80,7 +80,7 @@ namespace Itza
                     Itza.Instance.mScores = new TopScoreListContainer(Itza.Instance.MaxScoreLists, Itza.Instance.MaxScoresPerList);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Itza.Instance.mScores = new TopScoreListContainer(Itza.Instance.MaxScoreLists, Itza.Instance.MaxScoresPerList);
             }
@@ -123,7 +123,7 @@ namespace Itza
                 writer.Close();
                 stream.Close();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             finally
@@ -156,7 +156,7 @@ namespace Itza
                 }
                 SaveScore(screenManager);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -209,7 +209,7 @@ namespace Itza
                 serializer.Serialize(stream, Settings);
                 stream.Close();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             finally
@@ -250,14 +250,14 @@ namespace Itza
             {
                 if (gameContainer.FileExists(filePath))
                 {
-                    using FileStream stream = (FileStream)gameContainer.OpenFile(filePath, FileMode.OpenOrCreate, FileAccess.Read); ;
+                    using FileStream stream = (FileStream)gameContainer.OpenFile(filePath, FileMode.OpenOrCreate, FileAccess.Read);
                     XmlSerializer serializer = new XmlSerializer(typeof(SavedGameSettings));
                     settings = (SavedGameSettings)serializer.Deserialize(stream);
                     stream.Close();
                 }
                 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             finally
