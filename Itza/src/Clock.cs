@@ -63,7 +63,7 @@ namespace Itza
                 color, 0, origin, 0.5f, SpriteEffects.None, 0);
 
             // The label sits 38 pixels right of the clock's centre.
-            HelperFunctions.DrawText(spriteBatch, SpriteManager.Fonts[2], text,
+            HelperFunctions.DrawText(spriteBatch, SpriteManager.Fonts[(int)ItzaData.FontsEnum.HelpFont], text,
                 new Vector2(position.X + 38, position.Y - 2), Color.White, Color.Black);
         }
     }
