@@ -10,7 +10,7 @@ using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
 using Sybetra.Interface;
 using ItzaData;
-using ParticleEngine2D;
+using ProjectMercury;
 
 namespace Itza
 {
