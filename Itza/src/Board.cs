@@ -249,7 +249,7 @@ namespace Itza
 				SavedGameSettings settings = SavedGame.Settings;
 
 				//Make sure the player completed the level in order to get to the new level
-                if (Instance.GameMode == GameMode.Normal)
+                if (Instance.GameMode == GameMode.SinglePlayer)
                 {
 				if (newLevel > SavedGame.Settings.CurrentLevel1P)
 					settings.CurrentLevel1P = newLevel;
@@ -300,7 +300,7 @@ namespace Itza
 				bool showLevelStartScreen = false;
                 // The level start screen appears only in Normal mode, never on a restart, and only
                 // when the level has a description.
-                if (Instance.GameMode == GameMode.Normal)
+                if (Instance.GameMode == GameMode.SinglePlayer)
 					showLevelStartScreen = (!restartLevel) && (level.Description.Length > 0);
 
 				if (showLevelStartScreen)
@@ -326,7 +326,7 @@ namespace Itza
             // Modes other than Normal always use backdrop 0, which also serves as the fallback
             // when a backdrop fails to load.
             int backdrop = 0;
-            if (Instance.GameMode == GameMode.Normal)
+            if (Instance.GameMode == GameMode.SinglePlayer)
                 backdrop = level.Backdrop;
 			try
 			{
@@ -427,7 +427,7 @@ namespace Itza
 						#endregion
 
 						#region Update level and handle user conceding
-						else if (thisPlayer.Status == PlayerStatusEnum.Normal || thisPlayer.IsWaitingToFinish)
+						else if (thisPlayer.Status == PlayerStatusEnum.Playing || thisPlayer.IsWaitingToFinish)
 						{
 							thisPlayer.Update(gameTime);
 						}

@@ -64,15 +64,13 @@ namespace Itza
     }
 
     /// <summary>
-    /// One player or two. OnePlayer, Normal and Endless are other names for SinglePlayer.
+    /// One player or two. Normal is another name for SinglePlayer.
     /// </summary>
     public enum GameMode : byte
     {
         SinglePlayer,
         TwoPlayer,
-        OnePlayer = SinglePlayer,
         Normal = SinglePlayer,
-        Endless = SinglePlayer,
     }
 
     /// <summary>
@@ -95,26 +93,22 @@ namespace Itza
     }
 
     /// <summary>
-    /// A player's board. Normal and Play are other names for Playing.
+    /// A player's board.
     /// </summary>
     public enum PlayerStatusEnum
     {
         Playing,
         Won,
         Lost,
-        Normal = Playing,
-        Play = Playing,
     }
 
     /// <summary>
-    /// An extra swap or shift flying to the counters. Health is another name for Swap: its icon is
-    /// PowerUpSettings[24], ActionSwap.
+    /// An extra swap or shift flying to the counters.
     /// </summary>
     public enum ActionTypeEnum
     {
         Swap,
         Shift,
-        Health = Swap,
     }
 
     /// <summary>

@@ -125,7 +125,7 @@ namespace Itza
 
             // In two-player mode the panel is only slightly inset. With a single board player, or
             // when the board lookup throws, it falls back to the same insets as one-player.
-            if (Instance.GameMode == GameMode.OnePlayer)
+            if (Instance.GameMode == GameMode.SinglePlayer)
                 { backRect.Inflate(-150, -10); }
             else
             {
@@ -146,7 +146,7 @@ namespace Itza
                 }
             }
 
-            if (Instance.GameMode == GameMode.OnePlayer)
+            if (Instance.GameMode == GameMode.SinglePlayer)
             {
                 levelTitle = player.Level.Stage + ": " + player.Level.Title;
             }
@@ -168,7 +168,7 @@ namespace Itza
                 // two-player mode. Each setting's UnlockLevel holds index 0 for one player and
                 // index 1 for two players.
                 int numOfPowerUps = SpriteManager.MAX_POWERUPS;
-                if (Instance.GameMode == GameMode.OnePlayer)
+                if (Instance.GameMode == GameMode.SinglePlayer)
                 {
                     numOfPowerUps = SpriteManager.MAX_POWERUPS_1PLAYER;
                 }

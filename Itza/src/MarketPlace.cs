@@ -66,14 +66,14 @@ namespace Itza
                     if (gamer.Privileges.AllowPurchaseContent == false)
                     {
                         // Create the yes/no buttons
-                        Button buttonA = new Button(content, SpriteManager.Fonts[7],
+                        Button buttonA = new Button(content, SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont],
                                     Buttons.A, "OK", Button.TextAlign.Center);
                         // These buttons are never passed to the message box, so it still shows its
                         // default Yes/No buttons.
                         buttonA.Text = "OK";
 
                         // Create the yes/no buttons
-                        Button buttonB = new Button(content, SpriteManager.Fonts[7],
+                        Button buttonB = new Button(content, SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont],
                             Buttons.B, "No", Button.TextAlign.Center);
                         buttonB.Visible = false;
 
@@ -95,12 +95,12 @@ namespace Itza
                         catch
                         {
                             // Create the yes/no buttons
-                            Button buttonA = new Button(content, SpriteManager.Fonts[7],
+                            Button buttonA = new Button(content, SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont],
                                         Buttons.A, "OK", Button.TextAlign.Center);
                             buttonA.Text = "OK";
 
                             // Create the yes/no buttons
-                            Button buttonB = new Button(content, SpriteManager.Fonts[7],
+                            Button buttonB = new Button(content, SpriteManager.Fonts[(int)ItzaData.FontsEnum.ButtonFont],
                                 Buttons.B, "No", Button.TextAlign.Center);
                             buttonB.Visible = false;
 

@@ -18,7 +18,7 @@ namespace Itza
 
         /// <summary>
         /// Extra swaps and shifts granted per level after a life is lost, by difficulty;
-        /// ACTIONS_MAX is not referenced here.
+        /// ACTIONS_MAX is what a player starts with.
         /// </summary>
         public const byte ACTIONS_MAX = 9;
         public const byte ACTIONS_EASY = 6;

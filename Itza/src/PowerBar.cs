@@ -296,11 +296,11 @@ namespace Itza
         /// </summary>
         private void NextPowerUp()
         {
-            // Endless mode looks at only the first 12 PowerUpSettings entries and other modes at
+            // One player looks at only the first 12 PowerUpSettings entries and two players at
             // 24. The index i is later cast to PowerUpType, so the settings order must match the
             // enum order.
             int max = SpriteManager.MAX_POWERUPS;
-            if (Instance.GameMode == GameMode.Endless)
+            if (Instance.GameMode == GameMode.SinglePlayer)
             {
                 max = SpriteManager.MAX_POWERUPS_1PLAYER;
             }
@@ -313,10 +313,10 @@ namespace Itza
                 for ( int i = 0; i < max; i++ )
                 {
                     PowerUpSettings settings = SpriteManager.PowerUpSettings[i];
-                    // UnlockLevel[0] applies to Endless and UnlockLevel[1] to the other modes. An
+                    // UnlockLevel[0] applies to one player and UnlockLevel[1] to two players. An
                     // entry is eligible only when its value is below the current level: a value of
                     // 3 qualifies at level 4 but not at level 3.
-                    if (Instance.GameMode == GameMode.Endless)
+                    if (Instance.GameMode == GameMode.SinglePlayer)
                     {
                         if (settings.UnlockLevel[0] < level)
                         {

@@ -481,7 +481,7 @@ namespace Itza
         //***********************************************************************************
         private bool RemoveTiles(int fromRow, int toRow, bool doLightning, bool doBirds)
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -624,11 +624,11 @@ namespace Itza
         //***********************************************************************************
         private bool ShuffleTiles(int fromRow, int toRow)
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
-            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Play)
+            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -716,7 +716,7 @@ namespace Itza
         //***********************************************************************************
         private bool IxchelHealing(out string extra)
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 extra = "";
                 return false;
@@ -794,7 +794,7 @@ namespace Itza
         private bool GiftOfXamanEk()
         {
             bool result = false;
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -861,7 +861,7 @@ namespace Itza
         private bool CabrakanWish()
         {
             bool result = false;
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -952,7 +952,7 @@ namespace Itza
         private bool ChaakhRain()
         {
             bool result = false;
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1045,7 +1045,7 @@ namespace Itza
         //***********************************************************************************
         private bool JadeOfCacoch()
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1064,7 +1064,7 @@ namespace Itza
         //***********************************************************************************
         private bool ObsidianCover()
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1083,7 +1083,7 @@ namespace Itza
         //***********************************************************************************
         private bool DivineItzamna()
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1098,7 +1098,7 @@ namespace Itza
         //***********************************************************************************
         private bool SunOfGukumatz()
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1114,7 +1114,7 @@ namespace Itza
         //***********************************************************************************
         private bool JaguarLeap()
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1142,11 +1142,11 @@ namespace Itza
         private bool PlumedSerpent()
         {
             bool result = false;
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
-            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Play)
+            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1224,11 +1224,11 @@ namespace Itza
         private bool BoltOfBitol()
         {
             bool result = false;
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
-            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Play)
+            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1326,11 +1326,11 @@ namespace Itza
         //***********************************************************************************
         private bool BatOfDeath()
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
-            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Play)
+            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1424,11 +1424,11 @@ namespace Itza
         private bool ZipacnaArrogance()
         {
             bool result = false;
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
-            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Play)
+            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1470,11 +1470,11 @@ namespace Itza
         //***********************************************************************************
         private bool PumaStride()
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
-            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Play)
+            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1496,11 +1496,11 @@ namespace Itza
         //***********************************************************************************
         private bool CoyopaRevenge()
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
-            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Play)
+            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1518,11 +1518,11 @@ namespace Itza
         //***********************************************************************************
         private bool IxtabKiss()
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
-            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Play)
+            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1549,11 +1549,11 @@ namespace Itza
         //***********************************************************************************
         private bool GraspOfCizin()
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
-            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Play)
+            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1574,11 +1574,11 @@ namespace Itza
         //***********************************************************************************
         private bool SerpentBite()
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
-            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Play)
+            if (player.Opponent == null || player.Opponent.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1640,7 +1640,7 @@ namespace Itza
         //***********************************************************************************
         private bool ActionSwap()
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1658,7 +1658,7 @@ namespace Itza
         //***********************************************************************************
         private bool ActionShift()
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return false;
             }
@@ -1674,7 +1674,7 @@ namespace Itza
         //***********************************************************************************
         private void ParticleAroundCursor(Player player)
         {
-            if (player == null || player.RealStatus != PlayerStatusEnum.Play)
+            if (player == null || player.RealStatus != PlayerStatusEnum.Playing)
             {
                 return;
             }

@@ -42,7 +42,7 @@ namespace Itza
         /// </summary>
         private int listIndex = (byte)Options.Settings.Difficulty;
         private int pageIndex = 0;
-        private int maxPages;
+        private int lastPageIndex;
         private int maxSize;
         private int curEntry;
 
@@ -124,9 +124,8 @@ namespace Itza
                     maxSize = Instance.mScores.getFullListSize(listIndex);
                     if (maxSize > 0)
                     {
-                        // maxPages is the last page index, not a count; 10 entries gives 0, 11
-                        // gives 1.
-                        maxPages = (maxSize - 1) / MAX_PAGE_SIZE;
+                        // 10 entries gives 0, 11 gives 1.
+                        lastPageIndex = (maxSize - 1) / MAX_PAGE_SIZE;
                     }
                     else
                         noScoreboards = true;
@@ -166,7 +165,7 @@ namespace Itza
                         maxSize = Instance.mScores.getFilteredListSize(listIndex, gamer);
                         if (maxSize > 0)
                         {
-                            maxPages = (maxSize - 1) / MAX_PAGE_SIZE;
+                            lastPageIndex = (maxSize - 1) / MAX_PAGE_SIZE;
                         }
                         else
                             noScoreboards = true;
@@ -213,14 +212,14 @@ namespace Itza
         private void MoveNextPage()
         {
             // Get the next page
-            if (maxPages > 0)
+            if (lastPageIndex > 0)
             {
                 Instance.PlaySound(AudioEffects.MenuUpDown);
 
                 pageIndex++;
-                if (pageIndex > maxPages)
+                if (pageIndex > lastPageIndex)
                 {
-                    pageIndex = maxPages;
+                    pageIndex = lastPageIndex;
                 }
                 try
                 {
@@ -310,7 +309,7 @@ namespace Itza
                         try
                         {
                             // My Rank takes its page index from the page that holds this gamertag;
-                            // maxSize and maxPages stay from the previous load.
+                            // maxSize and lastPageIndex stay from the previous load.
                             pageIndex = Instance.mScores.fillPageThatContainsGamertagFromFullList(listIndex, page, gamerTag);
                         }
                         catch { }
@@ -492,13 +491,13 @@ namespace Itza
                     buttonStrip.Y + 12);
                 buttonB.Draw(spriteBatch, TransitionAlpha);
                 {
-                    // Page counter shows only when entries exist; values are 1-based, so maxPages
-                    // 2 reads "of 3".
+                    // Page counter shows only when entries exist; values are 1-based, so
+                    // lastPageIndex 2 reads "of 3".
                     if (maxSize > 0)
                     {
                         // Current page
                         int curPage = pageIndex + 1,
-                            numPage = maxPages + 1;
+                            numPage = lastPageIndex + 1;
                         buttonLS.Text = "Page " + curPage + " of " + numPage;
                         buttonLS.Position = new Vector2(xy.X + 25f, buttonB.Position.Y);
                         buttonLS.Draw(spriteBatch, TransitionAlpha);

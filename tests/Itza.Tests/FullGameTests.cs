@@ -100,7 +100,7 @@ namespace Itza.Tests
                 RunUntilFocused<ScoreboardsScreen>();
                 ScoreboardsScreen board = (ScoreboardsScreen)game.Focused;
                 game.RunUntil(() => GameFixture.Field<Borders>(board, "borders").Arrived);
-                Assert.Equal(1, GameFixture.Field<int>(board, "maxPages"));
+                Assert.Equal(1, GameFixture.Field<int>(board, "lastPageIndex"));
                 Assert.Equal("Rival 9", GameFixture.Field<TopScoreEntry[]>(board, "page")[0].Gamertag);
 
                 game.Press(Keys.Right);
