@@ -240,8 +240,8 @@ namespace Itza
 
 			#region Keep track of last progress settings
             // Progress is saved only outside trial mode, only for the controlling player, and only
-            // when the new level exceeds the stored one. Normal mode uses the one-player slot and
-            // any other mode uses the two-player slot.
+            // when the new level exceeds the stored one. One player uses the one-player slot and
+            // two players use the two-player slot.
             if (!Guide.IsTrialMode)
 			{
                 if (player.Profile.PlayerIndex == Screen.ScreenManager.Profiles.ControllingPlayer)
@@ -298,7 +298,7 @@ namespace Itza
 				ChangeBackdrop(level);
 
 				bool showLevelStartScreen = false;
-                // The level start screen appears only in Normal mode, never on a restart, and only
+                // The level start screen appears only to one player, never on a restart, and only
                 // when the level has a description.
                 if (Instance.GameMode == GameMode.SinglePlayer)
 					showLevelStartScreen = (!restartLevel) && (level.Description.Length > 0);
@@ -323,7 +323,7 @@ namespace Itza
 		/// </summary>
 		private void ChangeBackdrop(Level level)
 		{
-            // Modes other than Normal always use backdrop 0, which also serves as the fallback
+            // Two players always use backdrop 0, which also serves as the fallback
             // when a backdrop fails to load.
             int backdrop = 0;
             if (Instance.GameMode == GameMode.SinglePlayer)
